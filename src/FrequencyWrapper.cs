@@ -1,0 +1,17 @@
+using UnityEngine;
+
+using System;
+using System.Collections.Generic;
+
+[System.Serializable]
+public class FrequencyWrapper {
+	public List<int> freq;
+	public FrequencyWrapper(int numberOfReels ){
+		freq = new List<int>();
+		freq.Capacity = numberOfReels;
+		// Every reel starts at 1, e.g. 5 reels give [1, 1, 1, 1, 1].
+		for(int a = 0; a < numberOfReels; a++){
+			freq.Add(1);
+		}
+	}
+}

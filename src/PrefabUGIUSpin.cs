@@ -1,0 +1,21 @@
+using UnityEngine;
+using JALNEDOR;
+
+/// <summary>
+/// Start and Update have empty bodies, so this component adds no behaviour.
+/// </summary>
+public class PrefabUGIUSpin : MonoBehaviour
+{
+
+    // Use this for initialization
+    void Start()
+    {
+	
+    }
+	
+    // Update is called once per frame
+    void Update()
+    {
+	
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// It declares no members, so it adds nothing beyond MonoBehaviour.
+/// </summary>
+public class UpdateWindow : MonoBehaviour
+{
+	
+}
