@@ -21,6 +21,7 @@ public class BonusGameBase : MonoBehaviour {
 
     public enum Mode {
         Start,
+        Init = Start,
         Deal,
         Stay,
         Open,

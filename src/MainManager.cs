@@ -1,4 +1,5 @@
 using UnityEngine;
+using JALNEDOR.Esccapement;
 using System;
 using System.Collections.Generic;
 

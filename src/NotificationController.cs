@@ -38,7 +38,7 @@ public class NotificationController : MonoBehaviour
         Notification.Parameter p = Parameters[0];
         // Non-Japanese settings take the odd entry. If that entry is absent, the Japanese one
         // stays.
-        if(SaveData.SettingLanguage != SaveData.Lang.JP)
+        if(SaveData.SettingLanguage != SaveData.Language.Japanese)
         {
             // 日本語以外なら
             if(Parameters.Length > 1)
@@ -58,7 +58,7 @@ public class NotificationController : MonoBehaviour
 
         // 貯金箱通知セット
         Notification.Parameter odds_bank = Parameters[2];
-        if(SaveData.SettingLanguage != SaveData.Lang.JP)
+        if(SaveData.SettingLanguage != SaveData.Language.Japanese)
         {
             // 日本語以外なら
             if(Parameters.Length > 3)
@@ -78,7 +78,7 @@ public class NotificationController : MonoBehaviour
 
         // スピンコール
         Notification.Parameter spin1 = Parameters[4];
-        if(SaveData.SettingLanguage != SaveData.Lang.JP)
+        if(SaveData.SettingLanguage != SaveData.Language.Japanese)
         {
             if(Parameters.Length > 5)
             {
@@ -95,7 +95,7 @@ public class NotificationController : MonoBehaviour
         }
         // スピンコール2
         Notification.Parameter spin2 = Parameters[6];
-        if(SaveData.SettingLanguage != SaveData.Lang.JP)
+        if(SaveData.SettingLanguage != SaveData.Language.Japanese)
         {
             if(Parameters.Length > 7)
             {
@@ -111,7 +111,7 @@ public class NotificationController : MonoBehaviour
         }
         // スピンコール3
         Notification.Parameter spin3 = Parameters[8];
-        if(SaveData.SettingLanguage != SaveData.Lang.JP)
+        if(SaveData.SettingLanguage != SaveData.Language.Japanese)
         {
             if(Parameters.Length > 9)
             {
@@ -126,7 +126,7 @@ public class NotificationController : MonoBehaviour
         }
         // スピンコール4
         Notification.Parameter spin4 = Parameters[10];
-        if(SaveData.SettingLanguage != SaveData.Lang.JP)
+        if(SaveData.SettingLanguage != SaveData.Language.Japanese)
         {
             if(Parameters.Length > 11)
             {

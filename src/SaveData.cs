@@ -11,6 +11,12 @@ public class SaveData : MonoBehaviour
     // int はそのまま
     // float,string はそのまま
 
+    // SettingLanguage の値
+    public static class Language
+    {
+        public const int Japanese = 0;
+    }
+
     [Serializable]
     public class Data
     {

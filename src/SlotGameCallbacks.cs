@@ -2,6 +2,7 @@ using JALNEDOR.Json;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using JALNEDOR.Esccapement;
 
 public class SlotGameCallbacks : MonoBehaviour
 {

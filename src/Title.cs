@@ -1,4 +1,5 @@
 using UnityEngine;
+using JALNEDOR.Esccapement;
 
 /// <summary> タイトル画面処理 </summary>
 public class Title : MonoBehaviour

@@ -1,4 +1,5 @@
 using UnityEngine;
+using JALNEDOR.Esccapement;
 using TapjoyUnity;
 
 public class UnityAdsButton : MonoBehaviour

@@ -152,7 +152,7 @@ namespace JALNEDOR
         /// <summary>
         /// basePath以下に相対パスでファイルにテキストを出力します。
         /// </summary>
-        public static void WriteTextFile(string path, string text)
+        public static void WriteTextFile(this string path, string text)
         {
             if (text == null)
             {
@@ -192,7 +192,7 @@ namespace JALNEDOR
         /// basePath以下に相対パスにあるファイルのテキストを返します。
         /// ファイルがない場合は空文字を返します。
         /// </summary>
-        public static string ReadTextFile(string path)
+        public static string ReadTextFile(this string path)
         {
             string file = BasePath + "/" + path;
             // Same ".txt" rule as WriteTextFile, so both resolve a given name to the same file.

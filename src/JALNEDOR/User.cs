@@ -10,7 +10,7 @@ namespace JALNEDOR
     /// </summary>
     public class User
     {
-        private const string GenerateIdKey = nameof(JALNEDOR) + "." + nameof(User) + "." + nameof(UserManager) + "." + nameof(GenerateIdKey);
+        private const string GenerateIdKey = nameof(JALNEDOR) + "." + nameof(User) + "." + "UserManager" + "." + nameof(GenerateIdKey);
         private const string GenerateIdFilePath = nameof(GenerateId) + ".txt";
 
         public string GenerateId

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace JALNEDOR
+{
+    public static class StringExtensions
+    {
+    }
+}
