@@ -183,9 +183,7 @@ public class BonusPyramid : BonusGameBase
                 break;
             case Type.Next:
                 {
-                    steps++;
-                    // Each step moves the icons down by 150 units; Init puts them back at zero.
-                    iTween.MoveTo(iconList, iTween.Hash("y", iconList.transform.localPosition.y - 150.0f, "islocal", true, "time", 0.4f, "easetype", iTween.EaseType.linear));
+                    OpenAllLine();
                 }
                 break;
             case Type.End:

@@ -160,6 +160,7 @@ public class RouletteManager : MonoBehaviour
 	/// </summary>
 	void Start()
 	{
+		roulette_list.Clear();
 		for (int i = 0; i < 18; i++) 
 		{
 			RouletteList raderInfo = new RouletteList();

@@ -36,7 +36,7 @@ public class SlotGameCallbacks : MonoBehaviour
 
     private bool displayFlag = false;
 
-    public Action spinAction;
+    public Action spinAction = delegate { };
 
     int total_in_coin = 0;//消費コイン
     int total_out_coin = 0;//獲得コイン
@@ -272,8 +272,6 @@ public class SlotGameCallbacks : MonoBehaviour
         {
             total_in_coin += slot.refs.credits.totalBet();
 
-            // spinAction is invoked without a null check, so it must be assigned before the first
-            // paid spin.
             spinAction();
 
             MainManager.instance.ChargeBank(slot.refs.credits.totalBet());
@@ -346,9 +344,9 @@ public class SlotGameCallbacks : MonoBehaviour
     }
 
     /// <summary>
-    /// Jackpot priority: checks matches 5, 6 and 7 in that order and replaces the first Jackpot
-    /// entry found with this win; setting matches to 8 and then incrementing ends the loop after
-    /// one replacement.
+    /// Jackpot priority: checks matches 5, 6 and 7 in that order and moves the first Jackpot entry
+    /// found to the front of the results, so it is shown first; setting matches to 8 and then
+    /// incrementing ends the loop after one move.
     /// </summary>
     void OnLineWinComputed(SlotWinData win)
     {
@@ -361,7 +359,8 @@ public class SlotGameCallbacks : MonoBehaviour
             int index = slot.refs.compute.lineResultData.FindIndex(item => item.setName == "Jackpot" && item.matches == matches);
             if (index > -1)
             {
-                slot.refs.compute.lineResultData[index] = win;
+                slot.refs.compute.lineResultData.Insert(0, slot.refs.compute.lineResultData[index]);
+                slot.refs.compute.lineResultData.RemoveAt(index + 1);
                 matches = 8;
             }
             matches++;

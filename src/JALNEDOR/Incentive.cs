@@ -47,7 +47,8 @@ namespace JALNEDOR
 
         JsonController<IncentiveJson> GetIncentiveList(Action<IncentiveJson> success, Action failure)
         {
-            return new JsonController<IncentiveJson>(this.Url, success, failure);
+            // JsonController sends nothing without at least one key/value pair.
+            return new JsonController<IncentiveJson>(this.Url, success, failure, "appVer", Application.version);
         }
 
         public string GetKey(IncentiveDto incentiveDto, string add = null)

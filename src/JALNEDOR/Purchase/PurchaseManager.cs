@@ -154,7 +154,8 @@ namespace JALNEDOR.Purchase {
             // Cleared so a failed product list fetch leaves no stale list behind.
             // OnGetProductListSuccess fills it in.
             _productJson = null;
-            new JsonController<ProductJson>(Url.Purchase("GetProductList"), OnGetProductListSuccess, OnGetProductListFailed);
+            IsInitialized = InitializeStatus.Loading;
+            new JsonController<ProductJson>(Url.Purchase("GetProductList"), OnGetProductListSuccess, OnGetProductListFailed, "generateId", _generateId);
         }
 
 
@@ -196,6 +197,7 @@ namespace JALNEDOR.Purchase {
         /// 商品リストの取得に失敗した場合
         /// </summary>
         private static void OnGetProductListFailed() {
+            IsInitialized = InitializeStatus.Idle;
             _purchaseListener.OnInitializeFailed("商品リストの取得に失敗しまいした");
         }
 
@@ -239,6 +241,7 @@ namespace JALNEDOR.Purchase {
         /// ストアコントローラーの作成に失敗した場合
         /// </summary>
         public void OnInitializeFailed(InitializationFailureReason initializationFailureReason) {
+            IsInitialized = InitializeStatus.Idle;
             if (_purchaseListener != null){
                 _purchaseListener.OnInitializeFailed("初期化処理に失敗しました");
 			}

@@ -1,0 +1,15 @@
+namespace JALNEDOR.Json
+{
+    /// <summary>
+    /// How a JsonController request ended.
+    /// </summary>
+    public enum JsonConnectionStatus
+    {
+        Success,
+        Failure,
+        JsonLack,
+        WWWError,
+        TimeOut,
+        JsonDeserializationFailure,
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace JALNEDOR.Json
+{
+    /// <summary>
+    /// Runs the JsonController coroutines on the kept "Json Thread" object.
+    /// </summary>
+    public class JsonThread : MonoBehaviour
+    {
+    }
+}
