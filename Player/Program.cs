@@ -8,6 +8,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 
@@ -17,6 +18,7 @@ public static class Program
 
     static readonly Stopwatch clock = Stopwatch.StartNew();
     static long nextFrameTicks;
+    static bool launched;
 
     /// <summary>
     /// Where the Player prints: the screen (show), what the engine and the stand-ins print (the
@@ -59,8 +61,9 @@ public static class Program
     }
 
     /// <summary>
-    /// What the engine does at launch: the application settings, the data folder, the scenes and
-    /// the first scene.
+    /// What the engine does at launch: the application settings, the data folder and the scenes.
+    /// The first scene is built with the first frame, so that commands before it (network,
+    /// referrer) set up the device the game starts on.
     /// </summary>
     public static void Start(string dataPath)
     {
@@ -70,7 +73,7 @@ public static class Program
         Application.companyName = "DefaultCompany";
         Application.bundleIdentifier = "com.DefaultCompany.Game";
         Scenes.RegisterAll();
-        EngineHost.LoadScene("Start");
+        launched = false;
         nextFrameTicks = clock.ElapsedTicks;
     }
 
@@ -146,14 +149,7 @@ public static class Program
             Output.WriteLine("! send: no active object " + name);
             return;
         }
-        if (words.Count > 3)
-        {
-            target.SendMessage(method, Argument(words[3]), SendMessageOptions.RequireReceiver);
-        }
-        else
-        {
-            target.SendMessage(method, null, SendMessageOptions.RequireReceiver);
-        }
+        target.SendMessage(method, words.Count > 3 ? Argument(words[3]) : null, SendMessageOptions.RequireReceiver);
     }
 
     /// <summary>
@@ -177,6 +173,11 @@ public static class Program
         long wait = nextFrameTicks - clock.ElapsedTicks;
         if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds((double)wait / Stopwatch.Frequency));
         nextFrameTicks = Math.Max(nextFrameTicks + step, clock.ElapsedTicks - step);
+        if (!launched)
+        {
+            launched = true;
+            EngineHost.LoadScene("Start");
+        }
         EngineHost.Step(1);
         return !EngineHost.QuitRequested || QuitByGame();
     }
@@ -222,6 +223,7 @@ public static class Program
         var text = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
         foreach (var label in go.GetComponents<UILabel>()) text.Append(" \"").Append(label.text).Append('"');
         foreach (var sprite in go.GetComponents<UISprite>()) text.Append(" [").Append(sprite.spriteName).Append(']');
+        foreach (var credits in go.GetComponents<SlotCredits>()) text.Append(" credits ").Append(credits.credits);
         Output.WriteLine(text);
         for (int i = 0; i < go.transform.childCount; i++)
         {
@@ -230,23 +232,13 @@ public static class Program
         }
     }
 
+    /// <summary>
+    /// The words of a command line; "quoted words" may hold spaces.
+    /// </summary>
     static List<string> Split(string line)
     {
         var words = new List<string>();
-        var word = new StringBuilder();
-        bool quoted = false, any = false;
-        foreach (char c in line.Trim())
-        {
-            if (c == '"') { quoted = !quoted; any = true; }
-            else if (char.IsWhiteSpace(c) && !quoted)
-            {
-                if (any) words.Add(word.ToString());
-                word.Clear();
-                any = false;
-            }
-            else { word.Append(c); any = true; }
-        }
-        if (any) words.Add(word.ToString());
+        foreach (Match m in Regex.Matches(line, "\"([^\"]*)\"|(\\S+)")) words.Add(m.Groups[1].Success ? m.Groups[1].Value : m.Value);
         return words;
     }
 

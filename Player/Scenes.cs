@@ -29,9 +29,8 @@ public static class Scenes
 
     #region Building blocks
 
-    /// <summary>
-    /// A scene root, built inactive so that every reference is set before the first Awake.
-    /// </summary>
+    // A scene root, built inactive so that every reference is set before the first Awake (also
+    // when a test builds it outside EngineHost.Build).
     static GameObject Root(string name)
     {
         var go = new GameObject(name);
@@ -54,9 +53,7 @@ public static class Scenes
         return label;
     }
 
-    /// <summary>
-    /// A label whose text comes from the Localization table (UILocalizeCustom with its key).
-    /// </summary>
+    // A label whose text comes from the Localization table (UILocalizeCustom with its key).
     static UILabel Text(GameObject parent, string name, string key)
     {
         var label = Label(parent, name);
@@ -71,9 +68,7 @@ public static class Scenes
         return sprite;
     }
 
-    /// <summary>
-    /// A button: a sprite with a collider and a label.
-    /// </summary>
+    // A button: a sprite with a collider and a label.
     static GameObject Button(GameObject parent, string name, string key = null)
     {
         var sprite = Sprite(parent, name, "bt_1");
@@ -95,10 +90,8 @@ public static class Scenes
         return animator;
     }
 
-    /// <summary>
-    /// A popup: the MessageWindow on an always active holder and its content in "Window", hidden
-    /// until opened.
-    /// </summary>
+    // A popup: the MessageWindow on an always active holder and its content in "Window", hidden
+    // until opened.
     static MessageWindow Window(GameObject parent, string name, out GameObject body, string textKey = null)
     {
         var holder = Go(parent, name);
@@ -128,9 +121,7 @@ public static class Scenes
         window.closeFinishMethodList.Add(new CallMethod(target.gameObject, method));
     }
 
-    /// <summary>
-    /// Sets serialized fields by name, as the scene file would: name, value, name, value...
-    /// </summary>
+    // Sets serialized fields by name, as the scene file would: name, value, name, value...
     static void Wire(object target, params object[] fields)
     {
         for (int i = 0; i < fields.Length; i += 2) EngineHost.Set(target, (string)fields[i], fields[i + 1]);
@@ -446,7 +437,7 @@ public static class Scenes
         var incentive = go.AddComponent<IncentiveManager2>();
         GameObject body;
         var dialog = Window(go, "Incentive Window", out body);
-        Wire(incentive, "spot", 1, "incentiveDialog", dialog, "titleText", Label(body, "Title"), "messageText", dialog.textMesh,
+        Wire(incentive, "incentiveDialog", dialog, "titleText", Label(body, "Title"), "messageText", dialog.textMesh,
             "yesButtonText", Label(Button(body, "Yes Button"), "Label"), "noButtonText", Label(Button(body, "No Button"), "Label"));
     }
 

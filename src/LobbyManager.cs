@@ -11,7 +11,8 @@ public class LobbyManager : MonoBehaviour
     public static int centerSlotNum;
 
     /// <summary>
-    /// 選んだスロットを開始する. A slot button sends its slot id here.
+    /// 選んだスロットを開始する. A slot button sends its slot id here; slot_id indexes
+    /// ConstantData.ReleaseNo, and the slot's scene is "Slot" + id.
     /// </summary>
     public void SelectSlot(int id)
     {

@@ -144,7 +144,14 @@ namespace GameServer
                 {
                     return;
                 }
-                Handle(context);
+                try
+                {
+                    Handle(context);
+                }
+                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is IOException)
+                {
+                    // The client went away, or the server stopped while answering.
+                }
             }
         }
 
@@ -278,7 +285,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Progress below what the server holds (less experience or a lower level) is not stored:
+        /// Progress below what the server holds (less experience) is not stored:
         /// the answer asks the device to recover (delete_flag 1). Otherwise the progress is stored and
         /// the first login of a day counts a login bonus.
         /// </summary>
@@ -292,7 +299,7 @@ namespace GameServer
             var now = DateTime.Now;
             user.loginTime = now.Ticks;
             var reply = new JObject { ["login_time"] = now.Ticks.ToString(), ["login_bonus_flag"] = 0 };
-            if (Int(call, "exp") < user.exp || Int(call, "level") < user.level)
+            if (Int(call, "exp") < user.exp)
             {
                 reply["delete_flag"] = 1;
             }

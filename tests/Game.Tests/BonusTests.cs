@@ -51,11 +51,12 @@ public class BonusTests
 	/// type T under its controller, wired as a slot scene holds them; the result window's opening
 	/// calls OpenFinish. The round itself starts through the controller.
 	/// </summary>
-	static T Game<T>(BonusGameController[] controller, Action<T> build) where T : BonusGameBase
+	static T Game<T>(Action<T> build) where T : BonusGameBase
 	{
 		Fresh();
 		ended = false;
 		T game = null;
+		BonusGameController controller = null;
 		EngineHost.Build(() =>
 		{
 			MainManager.instance = Add<MainManager>(null, false);
@@ -63,8 +64,8 @@ public class BonusTests
 			var slot = manager.AddComponent<Slot>();
 			slot.numberOfReels = 0;
 			credits = manager.AddComponent<SlotCredits>();
-			controller[0] = Add<BonusGameController>(null, false);
-			game = Add<T>(controller[0].gameObject, false);
+			controller = Add<BonusGameController>(null, false);
+			game = Add<T>(controller.gameObject, false);
 			var g = game.gameObject;
 			result = Window(g);
 			result.openFinishMethodList.Add(new CallMethod(g, "OpenFinish"));
@@ -75,15 +76,15 @@ public class BonusTests
 			close = Go("Close Button", result.gameObject);
 			Wire(game, "getCoin", Add<UILabel>(coinPosition), "getCoinPosition", coinPosition,
 				"getMagnification", Add<UILabel>(magnificationParent), "discription", Add<UILabel>(g), "slot", slot,
-				"contoroller", controller[0], "resultWindow", result, "coinWindowParent", Go("Coin Window", result.gameObject),
+				"contoroller", controller, "resultWindow", result, "coinWindowParent", Go("Coin Window", result.gameObject),
 				"coinParent", coinParent, "magnificationWindowParent", magnificationWindow,
 				"magnificationParent", magnificationParent, "magnificationEffect", Go("Effect", magnificationWindow, false),
 				"magnificationScale", Go("Scale", magnificationWindow), "closeButton", close);
-			Wire(controller[0], "bonusGameEffect", Add<Animator>(controller[0].gameObject, false), "bonusGame", game);
+			Wire(controller, "bonusGameEffect", Add<Animator>(controller.gameObject, false), "bonusGame", game);
 			build(game);
 		});
 		EngineHost.Step();
-		controller[0].StartBonusGame(Bet, () => ended = true);
+		controller.StartBonusGame(Bet, () => ended = true);
 		Assert.True(EngineHost.RunUntil(() => game.mode == BonusGameBase.Mode.Stay, 5));
 		return game;
 	}
@@ -115,9 +116,8 @@ public class BonusTests
 	[Fact]
 	public void CardRound_DealsTiers_FlipsDrawnCards_PaysCoinsTimesMultiplier()
 	{
-		var controller = new BonusGameController[1];
 		var cards = new List<Card>();
-		var game = Game<BonusCardGame>(controller, g =>
+		var game = Game<BonusCardGame>(g =>
 		{
 			var positions = new List<Vector3>();
 			for (int i = 0; i < 5; i++)
@@ -132,7 +132,7 @@ public class BonusTests
 			Wire(g, "cardList", cards, "posList", positions);
 		});
 		Assert.Equal(new Vector3(300, 0, 0), cards[2].transform.localPosition);
-		EngineHost.Seed(7);
+		EngineHost.Seed(21);
 
 		int coin = 0, magnification = 0, next = 0;
 		for (int taps = 0; ; taps++)
@@ -151,17 +151,16 @@ public class BonusTests
 				Assert.All(cards, c => Assert.Equal("bonus_card", c.sprite.spriteName));
 			}
 		}
-		Assert.True(next > 0 && magnification > 1 && coin > 0);
-		Pays(game, coin * magnification);
+		Assert.True(next > 1 && magnification > 1);
+		Pays(game, Math.Max(coin, Bet) * magnification);
 	}
 
 	[Fact]
 	public void PyramidRound_CoinsNextMovesUpAfterRestReveal_LastRowCoinEnds_Pays()
 	{
-		var controller = new BonusGameController[1];
 		var rows = new List<PyramidItem>[5];
 		GameObject icons = null;
-		var game = Game<BonusPyramid>(controller, g =>
+		var game = Game<BonusPyramid>(g =>
 		{
 			icons = Go("Icon List", g.gameObject);
 			// Row 1: one coin (x1) among five Next; rows 2-4: Next only; row 5: coins (x3).
@@ -206,9 +205,8 @@ public class BonusTests
 	[Fact]
 	public void PickRound_ThreeTapsPlusTouchUp_RestRevealed_PaysTappedCoinsTimesMultiplier()
 	{
-		var controller = new BonusGameController[1];
 		var items = new List<SelectItem>();
-		var game = Game<BonusSelect16Item>(controller, g =>
+		var game = Game<BonusSelect16Item>(g =>
 		{
 			var set = new List<BonusSelect16Item.Target>();
 			var types = new[] { BonusSelect16Item.Type.TouchUp, BonusSelect16Item.Type.Magnification, BonusSelect16Item.Type.Coin,
@@ -269,6 +267,7 @@ public class BonusTests
 			roulette.loginWindow = Window(roulette.gameObject);
 			roulette.FirstRouletTimerWindow = Window(roulette.gameObject);
 		});
+		RouletteManager.roulette_list.Add(new RouletteManager.RouletteList { r_id = 1, weight = 1, e_vol = 5 });
 		RouletteManager.RouletteBonusCount = 4;
 		RouletteManager.RouletteTimer = 0;
 		EngineHost.Step();

@@ -242,7 +242,7 @@ namespace JALNEDOR.Json
                 if (value == null)
                 {
                     form.AddField(fieldName, string.Empty);
-                    post.Add(fieldName, string.Empty);
+                    post[fieldName] = string.Empty;
                     continue;
                 }
 
@@ -253,7 +253,7 @@ namespace JALNEDOR.Json
                 }
 
                 form.AddField(fieldName, value.ToString());
-                post.Add(fieldName, value.ToString());
+                post[fieldName] = value.ToString();
             }
         }
 

@@ -368,7 +368,7 @@ public class Slot : MonoBehaviour
         win.totalFreeSpinWin = compute.totalFreeSpinWin;
         win.totalBonusSpinWin = compute.totalBonusSpinWin;
 
-        int timesBet = won / Math.Max(1, refs.credits.totalBet());
+        int timesBet = won / refs.credits.totalBet();
         Raise(OnAllWinsComputed, h => ((Action<SlotWinSpin, int>)h)(win, timesBet));
         int lineWins = compute.lineResultData.Count;
         if (won > 0)
