@@ -72,7 +72,8 @@ namespace GameServer
         public JObject Data { get; private set; }
         public List<UserRecord> Users { get { return state.Users; } }
         public List<PurchaseRecord> Purchases { get { return state.Purchases; } }
-        public List<Call> Log { get { return state.Log; } }
+        /// <summary>A copy: the server adds to the log while others read it.</summary>
+        public List<Call> Log { get { lock (sync) { return state.Log.ToList(); } } }
         /// <summary>When set, one line per request is written here.</summary>
         public TextWriter Output;
 
@@ -148,7 +149,7 @@ namespace GameServer
                 {
                     Handle(context);
                 }
-                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is IOException)
+                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException || e is IOException)
                 {
                     // The client went away, or the server stopped while answering.
                 }
@@ -175,8 +176,8 @@ namespace GameServer
             int code = 200;
             lock (sync)
             {
-                state.Log.Add(call);
                 reply = Answer(call);
+                state.Log.Add(call);
                 if (reply == null)
                 {
                     code = 404;

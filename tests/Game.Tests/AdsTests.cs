@@ -9,7 +9,7 @@ public class AdsTests : IDisposable
     public AdsTests()
     {
         var dir = Path.Combine(Path.GetTempPath(), "ads-" + Guid.NewGuid().ToString("N"));
-        EngineHost.Reset(Path.Combine(dir, "app"));
+        TestDevice.Reset(Path.Combine(dir, "app"));
         server = new GameServer.Server(Path.Combine(dir, "server")).Start();
     }
 

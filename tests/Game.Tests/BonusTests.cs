@@ -17,7 +17,7 @@ public class BonusTests
 
 	static void Fresh()
 	{
-		EngineHost.Reset(Path.Combine(Path.GetTempPath(), "bonus-" + Guid.NewGuid().ToString("N")));
+		TestDevice.Reset(Path.Combine(Path.GetTempPath(), "bonus-" + Guid.NewGuid().ToString("N")));
 	}
 
 	static GameObject Go(string name, GameObject parent = null, bool active = true)

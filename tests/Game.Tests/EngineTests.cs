@@ -16,7 +16,7 @@ public class EngineTests
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "engine-" + Guid.NewGuid().ToString("N"));
 		EngineHost.Output = null;
-		EngineHost.Reset(dir);
+		TestDevice.Reset(dir);
 		return dir;
 	}
 
@@ -92,7 +92,7 @@ public class EngineTests
 		first.data.saleCategory2SaleID = 7;
 		first.Save();
 
-		EngineHost.Reset(dir);
+		TestDevice.Reset(dir);
 		SaveData next = NewSaveData();
 		Assert.Equal(1234, next.data.credit);
 		Assert.Equal(8000.5f, next.data.betBank);
@@ -160,8 +160,6 @@ public class EngineTests
 	public void User_GenerateId_WrittenToExternalFileAndPlayerPrefs_ReadFromFileFirstThenPlayerPrefs()
 	{
 		string dir = Fresh();
-		// FileExtensions keeps the path it first computed; make it follow this test's device.
-		typeof(FileExtensions).GetField("_basePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
 		var user = new User();
 		Assert.Equal("", user.GenerateId);
 
@@ -317,7 +315,6 @@ public class EngineTests
 	public void MainManager_RateMarksFlagAndOpensStore_ApplicationQuitStoresLogoutAndQuits()
 	{
 		Fresh();
-		typeof(FileExtensions).GetField("_basePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
 		new User().GenerateId = "gen-1";
 		SaveData.RegisterId = "pub-1";
 		var main = new GameObject("MainManager");

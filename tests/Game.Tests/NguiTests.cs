@@ -17,7 +17,7 @@ public class NguiTests
 {
 	static void Fresh()
 	{
-		EngineHost.Reset(Path.Combine(Path.GetTempPath(), "ngui-" + Guid.NewGuid().ToString("N")));
+		TestDevice.Reset(Path.Combine(Path.GetTempPath(), "ngui-" + Guid.NewGuid().ToString("N")));
 	}
 
 	static GameObject Child(string name, GameObject parent)

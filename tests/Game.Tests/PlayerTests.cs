@@ -17,6 +17,7 @@ public class PlayerTests
             Program.Output = output;
             try
             {
+                TestDevice.Reset(Path.Combine(dir, "device"));
                 Program.Start(Path.Combine(dir, "device"));
                 Assert.True(Program.Run("wait 2"));
                 Assert.Equal("Title", Application.loadedLevelName);

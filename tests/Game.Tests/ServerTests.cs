@@ -18,12 +18,8 @@ public class ServerTests : IDisposable
 
     public ServerTests()
     {
-        EngineHost.Reset(Path.Combine(dir, "app"));
+        TestDevice.Reset(Path.Combine(dir, "app"));
         server = new Server(Path.Combine(dir, "server")).Start();
-        typeof(PurchaseManager).GetProperty("IsInitialized").SetValue(null, PurchaseManager.InitializeStatus.Idle);
-        typeof(PurchaseManager).GetProperty("IsLoading").SetValue(null, false);
-        LoginBonus.loginFlag = LoginBonus.total_login = 0;
-        LoginBonus.saleCategory1OpenFlag = LoginBonus.saleCategory2OpenFlag = false;
     }
 
     public void Dispose()
@@ -79,7 +75,7 @@ public class ServerTests : IDisposable
         Assert.Contains("Firebase Analytics: user id " + user.generateId, EngineHost.Log);
         Assert.Contains("AppLovin: initialize SDK", EngineHost.Log);
 
-        EngineHost.Reset(Path.Combine(dir, "app"));
+        TestDevice.Reset(Path.Combine(dir, "app"));
         Scenes.BuildMainManager();
         Assert.True(EngineHost.RunUntil(() => Calls("GetProductList") == 2));
         Assert.Equal(1, Calls("Register"));

@@ -17,7 +17,7 @@ public class SlotTests
 
 	static void Open(int slotId = 0)
 	{
-		EngineHost.Reset(Path.Combine(Path.GetTempPath(), "slot-" + Guid.NewGuid().ToString("N")));
+		TestDevice.Reset(Path.Combine(Path.GetTempPath(), "slot-" + Guid.NewGuid().ToString("N")));
 		EngineHost.Output = null;
 		SlotEffect.effectPlayFlag = false;
 		Scenes.RegisterAll();

@@ -16,11 +16,8 @@ public class StoreTests : IDisposable
     public StoreTests()
     {
         var dir = Path.Combine(Path.GetTempPath(), "store-" + Guid.NewGuid().ToString("N"));
-        EngineHost.Reset(Path.Combine(dir, "app"));
+        TestDevice.Reset(Path.Combine(dir, "app"));
         server = new GameServer.Server(Path.Combine(dir, "server")).Start();
-        StandInStore.PayNextPurchase = false;
-        typeof(PurchaseManager).GetProperty("IsInitialized").SetValue(null, PurchaseManager.InitializeStatus.Idle);
-        typeof(PurchaseManager).GetProperty("IsLoading").SetValue(null, false);
     }
 
     public void Dispose()
