@@ -198,6 +198,8 @@ namespace GameServer
             }
             var bytes = Encoding.UTF8.GetBytes(text);
             context.Response.StatusCode = code;
+            // One request a connection: no idle connection outlives a stopped server (tests start one after another on the port).
+            context.Response.KeepAlive = false;
             context.Response.ContentType = "application/json; charset=utf-8";
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
