@@ -16,6 +16,8 @@ static class TestDevice
         typeof(PurchaseManager).GetProperty("IsInitialized").SetValue(null, PurchaseManager.InitializeStatus.Idle);
         typeof(PurchaseManager).GetProperty("IsLoading").SetValue(null, false);
         UnityEngine.Purchasing.StandInStore.PayNextPurchase = false;
+        MainManager.instance = null;
+        typeof(Incentive).GetProperty("DefaultIncentive").SetValue(null, null);
         LoginBonus.loginFlag = LoginBonus.total_login = 0;
         LoginBonus.saleCategory1OpenFlag = LoginBonus.saleCategory2OpenFlag = false;
     }
