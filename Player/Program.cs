@@ -18,7 +18,11 @@ public static class Program
 
     static readonly Stopwatch clock = Stopwatch.StartNew();
     static long nextFrameTicks;
-    static bool launched;
+    static bool launched, paused;
+    /// <summary>
+    /// The commands that run or look at the game: the first of them builds the Start scene.
+    /// </summary>
+    static readonly string[] LaunchCommands = { "wait", "send", "key", "mouse", "touch", "show" };
 
     /// <summary>
     /// Where the Player prints: the screen (show), what the engine and the stand-ins print (the
@@ -49,7 +53,7 @@ public static class Program
         while (true)
         {
             string line;
-            while (lines.TryTake(out line))
+            while (launched ? lines.TryTake(out line) : lines.TryTake(out line, Timeout.Infinite))
             {
                 if (!Run(line)) return 0;
             }
@@ -62,8 +66,8 @@ public static class Program
 
     /// <summary>
     /// What the engine does at launch: the application settings, the data folder and the scenes.
-    /// The first scene is built with the first frame, so that commands before it (network,
-    /// referrer) set up the device the game starts on.
+    /// The first scene is built at the first command that runs or looks at the game (no frame runs
+    /// before it), so that commands before it (network, referrer) set up the device the game starts on.
     /// </summary>
     public static void Start(string dataPath)
     {
@@ -73,7 +77,7 @@ public static class Program
         Application.companyName = "DefaultCompany";
         Application.bundleIdentifier = "com.DefaultCompany.Game";
         Scenes.RegisterAll();
-        launched = false;
+        launched = paused = false;
         nextFrameTicks = clock.ElapsedTicks;
     }
 
@@ -87,6 +91,7 @@ public static class Program
         string command = words[0].ToLowerInvariant();
         try
         {
+            if (Array.IndexOf(LaunchCommands, command) >= 0) Launch();
             switch (command)
             {
                 case "wait":
@@ -118,8 +123,10 @@ public static class Program
                     break;
                 case "pause":
                     EngineHost.Pause(true);
+                    paused = true;
                     break;
                 case "resume":
+                    paused = false;
                     EngineHost.Pause(false);
                     break;
                 case "show":
@@ -165,7 +172,8 @@ public static class Program
     }
 
     /// <summary>
-    /// One frame at the real-time pace of about 30 a second; false once the game has quit.
+    /// One frame at the real-time pace of about 30 a second; false once the game has quit. While the
+    /// application is paused the time passes and no frame steps the game.
     /// </summary>
     public static bool Frame()
     {
@@ -173,13 +181,19 @@ public static class Program
         long wait = nextFrameTicks - clock.ElapsedTicks;
         if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds((double)wait / Stopwatch.Frequency));
         nextFrameTicks = Math.Max(nextFrameTicks + step, clock.ElapsedTicks - step);
-        if (!launched)
-        {
-            launched = true;
-            EngineHost.LoadScene("Start");
-        }
-        EngineHost.Step(1);
+        Launch();
+        if (!paused) EngineHost.Step(1);
         return !EngineHost.QuitRequested || QuitByGame();
+    }
+
+    /// <summary>
+    /// Builds the Start scene once.
+    /// </summary>
+    static void Launch()
+    {
+        if (launched) return;
+        launched = true;
+        EngineHost.LoadScene("Start");
     }
 
     /// <summary>
