@@ -1,5 +1,6 @@
 // Stand-in for Unity's WWW and WWWForm: a real HTTP request (GET, or a form POST as
 // application/x-www-form-urlencoded) on a background task; isDone turns true when the answer is in.
+// Without a connection (Application.internetReachability NotReachable) a request ends at once with an error.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -34,6 +35,12 @@ namespace UnityEngine
         public WWW(string url, WWWForm form)
         {
             this.url = url;
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                failure = "Cannot connect to destination host";
+                done = true;
+                return;
+            }
             Interlocked.Increment(ref inFlight);
             HttpContent content = form == null ? null : new FormUrlEncodedContent(form.fields);
             Task.Run(() => Send(url, content));
