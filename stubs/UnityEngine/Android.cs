@@ -72,13 +72,13 @@ namespace UnityEngine
                     EngineHost.Print("Notification scheduled " + note);
                     return null;
                 case Notification + ".cancelNotificationSchedule":
-                    EngineHost.Notifications.RemoveAll(n => n.id == (int)a[0]);
+                    Cancel(n => n.id == (int)a[0]);
                     return null;
                 case Notification + ".cancelNotification":
-                    EngineHost.Notifications.RemoveAll(n => n.id == (int)a[0] && n.when <= NowMillis());
+                    Cancel(n => n.id == (int)a[0] && n.when <= NowMillis());
                     return null;
                 case Notification + ".cancelNotificationAll":
-                    EngineHost.Notifications.RemoveAll(n => n.when <= NowMillis());
+                    Cancel(n => n.when <= NowMillis());
                     return null;
                 case Permissions + ".requestPermissions":
                     RequestPermissions((bool)a[0], (string)a[1], (string)a[2], (string)a[3], (string)a[4], (string[])a[5]);
@@ -90,6 +90,12 @@ namespace UnityEngine
         /// <summary>cancelNotificationAll and cancelNotification clear what was already shown; a
         /// scheduled one goes only with cancelNotificationSchedule.</summary>
         static long NowMillis() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+
+        static void Cancel(Predicate<AndroidNotification> match)
+        {
+            foreach (AndroidNotification note in EngineHost.Notifications.FindAll(match)) EngineHost.Print("Notification cancelled " + note);
+            EngineHost.Notifications.RemoveAll(match);
+        }
 
         /// <summary>Answers "permission,0" for a granted one and "permission,-1" for one the host denies.</summary>
         static void RequestPermissions(bool useDialog, string objectName, string title, string message, string button, string[] permissions)

@@ -1,5 +1,6 @@
 // Stand-in for the AppLovin SDK's Unity plugin: one interstitial, preloaded on request (ready from
-// the next frame while the device has network) and shown on request; every call is printed.
+// the next frame while the device has network) and shown on request, staying ready after it is shown;
+// every call is printed.
 using UnityEngine;
 
 public static class AppLovin
@@ -32,7 +33,6 @@ public static class AppLovin
             EngineHost.Print("AppLovin: show ignored, no interstitial preloaded");
             return;
         }
-        readyFrame = -1;
         EngineHost.Print("AppLovin: show interstitial");
     }
 }

@@ -34,7 +34,8 @@ namespace GoogleMobileAds.Api
         public double Amount { get; set; }
     }
 
-    /// <summary>An ad of one unit: LoadAd, then Show once it has loaded.</summary>
+    /// <summary>An ad of one unit: LoadAd, then Show once it has loaded. A rewarded ad is spent by its
+    /// showing; a loaded interstitial stays ready.</summary>
     public abstract class AdBase
     {
         readonly string name;
@@ -71,7 +72,7 @@ namespace GoogleMobileAds.Api
                 EngineHost.Print(name + ": show ignored, no ad loaded");
                 return;
             }
-            loaded = false;
+            loaded = this is InterstitialAd;
             EngineHost.Print(name + ": show");
             AdCallbacks.Next(() =>
             {
