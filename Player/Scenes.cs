@@ -2,7 +2,7 @@
 // their components and serialized references (private [SerializeField] fields through
 // EngineHost.Set), windows with their finish methods, labels and sprites as NGUI widgets with plain
 // names. Art is a blank placeholder (sprite names only); sounds and animations are the engine's.
-// Scene names and slot ids: "Start", "Title", "Lobby", "Slot0".."Slot2" (Slot + MainManager.slot_id).
+// Scene names and slot ids: "Start", "Title", "Lobby", "Slot0".."Slot3" (Slot + MainManager.slot_id).
 using System;
 using System.Collections.Generic;
 using Cross;
@@ -11,9 +11,9 @@ using UnityEngine;
 public static class Scenes
 {
     /// <summary>
-    /// The bonus game of each slot scene; the index is the slot id.
+    /// The bonus game of each slot scene; the index is the slot id. Null: the bonus is bonus spins.
     /// </summary>
-    public static readonly Type[] BonusGames = { typeof(BonusCardGame), typeof(BonusPyramid), typeof(BonusSelect16Item) };
+    public static readonly Type[] BonusGames = { typeof(BonusCardGame), typeof(BonusPyramid), typeof(BonusSelect16Item), null };
 
     public static void RegisterAll()
     {
@@ -121,6 +121,12 @@ public static class Scenes
         window.closeFinishMethodList.Add(new CallMethod(target.gameObject, method));
     }
 
+    // A button's On Click (NGUI's UIButton.onClick) wired to another object, as the scene holds it.
+    static void OnClick(GameObject button, Action action)
+    {
+        button.AddComponent<ClickAction>().action = action;
+    }
+
     // Sets serialized fields by name, as the scene file would: name, value, name, value...
     static void Wire(object target, params object[] fields)
     {
@@ -187,7 +193,8 @@ public static class Scenes
         Text(coinRecover.getSucssesObject, "Label", LocalizeEnum.Label27);
         Button(body, "Close Button", LocalizeEnum.Label10);
 
-        var noConnection = Window(mm, "No Connection Window", LocalizeEnum.Label18);
+        var noConnection = Window(mm, "No Connection Window", out body, LocalizeEnum.Label18);
+        OnClick(Button(body, "OK Button", LocalizeEnum.Label10), main.ConnectionClose);
         var exit = Window(mm, "Exit Window", out body, LocalizeEnum.Label7);
         var exitLink = Button(body, "Exit Link Button");
         exitLink.SetActive(false);
@@ -222,8 +229,8 @@ public static class Scenes
 
         var general = mm.AddComponent<GeneralController>();
         general.exitWindow = exitWindow;
-        general.window = Window(mm, "Update Window", out body, LocalizeEnum.Label19);
-        general.titleLabel = Text(body, "Title", LocalizeEnum.Label20);
+        general.window = Window(mm, "Update Window", out body);
+        general.titleLabel = Label(body, "Title");
         general.textLabel = general.window.textMesh;
         general.yesButton = Button(body, "Update Button", LocalizeEnum.Label20);
         general.lateButton = Button(body, "Late Button", LocalizeEnum.Label10);
@@ -313,6 +320,13 @@ public static class Scenes
         shop.rewardButtonSprite = shop.rewardButton.GetComponent<UISprite>();
         shop.rewardButtonColider = shop.rewardButton.GetComponent<BoxCollider>();
         Button(body, "Close Button", LocalizeEnum.Label10);
+        var reward = shop.rewardButton.AddComponent<UnityAdsButton>();
+        var getItem = Go(shop.rewardButton, "Get Item");
+        var getWindow = Window(shop.gameObject, "Shop Video Get Window", out body, LocalizeEnum.Label27);
+        OnOpened(getWindow, reward, "PlaySound");
+        OnClosed(getWindow, reward, "CloseFinish");
+        Button(body, "Close Button", LocalizeEnum.Label10);
+        Wire(reward, "getItemObject", getItem, "getcoinLabel", Label(getItem, "Coin"), "window", shop.window, "getWindow", getWindow);
         return shop;
     }
 
@@ -354,7 +368,9 @@ public static class Scenes
         roulette.finger = Sprite(panel, "Finger", "roulette_finger");
         roulette.baloon = Go(panel, "Baloon");
         roulette.baloonLabel = Label(roulette.baloon, "Label");
-        roulette.startButtonCollider = Button(panel, "Roulette Start Button", LocalizeEnum.Label30).GetComponent<BoxCollider>();
+        var start = Button(panel, "Roulette Start Button", LocalizeEnum.Label30);
+        roulette.startButtonCollider = start.GetComponent<BoxCollider>();
+        OnClick(start, () => roulette.SendMessage("CatStart"));
         roulette.lastObj = Go(panel, "Last", false);
         roulette.fillterPanelObject = Go(go, "Roulette Fillter", false);
 
@@ -367,7 +383,11 @@ public static class Scenes
         roulette.getItemSpritefirst = Sprite(body, "Item Sprite", "coin_icon");
         roulette.getItemNumLabelfirst = Label(body, "Item Num");
         roulette.loginWindow = Window(go, "Roulette Video Window", out body, LocalizeEnum.Label25);
-        Button(body, "Video Button", LocalizeEnum.Label22);
+        OnClick(Button(body, "Video Button", LocalizeEnum.Label22), () =>
+        {
+            MainManager.instance.admobvideomediation.SetAction(() => roulette.SendMessage("UnityAdsResult"));
+            MainManager.instance.admobvideomediation.Show();
+        });
         roulette.FirstRouletTimerWindow = Window(go, "Roulette Timer Window", LocalizeEnum.Label25);
     }
 
@@ -428,6 +448,8 @@ public static class Scenes
         touch.tweenScale.eventReceiver = go;
         touch.tweenScale.callWhenFinished = "EndTween";
         touch.particle = Go(touch.move, "Particle").AddComponent<ParticleSystem>();
+        touch.particle.loop = false;
+        touch.particle.duration = 1f;
         touch.particleBase = Go(touch.activeFalse, "Particle Base").AddComponent<ParticleSystem>();
     }
 
@@ -481,6 +503,12 @@ public static class Scenes
             var symbol = Sprite(symbols, SymbolNames[i], "symbol_" + SymbolNames[i].ToLowerInvariant());
             symbol.gameObject.SetActive(false);
             symbol.gameObject.AddComponent<Animator>();
+            var breath = symbol.gameObject.AddComponent<BreathMove>();
+            breath.sclMoveRadius = new Vector3(0.1f, 0.1f, 0);
+            breath.sclMoveSpeed = new Vector3(2, 2, 0);
+            symbol.gameObject.AddComponent<SlotSymbol>().breathmove = breath;
+            symbol.gameObject.AddComponent<SpriteRenderer>().sprite = new Sprite { name = symbol.spriteName };
+            symbol.gameObject.AddComponent<ResetAnimationSprite>();
             slot.symbolPrefabs.Add(symbol.gameObject);
             var frequency = new FrequencyWrapper(slot.numberOfReels);
             for (int reel = 0; reel < slot.numberOfReels; reel++) frequency.freq[reel] = SymbolWeights[i];
@@ -497,7 +525,7 @@ public static class Scenes
         slot.freeSpin = true;
         slot.freeSpinAddNumberList = new List<int> { 0, 0, 5, 10, 15 };
         slot.bonusGame = true;
-        slot.bonusGameType = Slot.BonusGameType.Pusher;
+        slot.bonusGameType = BonusGames[slotId] == null ? Slot.BonusGameType.Spin : Slot.BonusGameType.Pusher;
         slot.bonusGameAddNumberList = new List<int> { 0, 0, 2, 4, 8 };
         var lineObjects = Go(root, "Lines");
         foreach (string line in Lines)
@@ -521,7 +549,7 @@ public static class Scenes
         Text(bonusDisplay, "Label", LocalizeEnum.Label24);
         var spinButton = BuildSpinButton(ui);
         var effect = BuildSlotEffect(ui);
-        var bonus = BuildBonusGame(ui, slot, BonusGames[slotId]);
+        var bonus = BonusGames[slotId] == null ? null : BuildBonusGame(ui, slot, BonusGames[slotId]);
         var shop = BuildShop(ui, Window(ui, "Connect Error Window", LocalizeEnum.Label18));
         BuildHelp(ui, slot);
 
@@ -750,4 +778,17 @@ public static class Scenes
     }
 
     #endregion
+}
+
+/// <summary>
+/// A button whose tap (OnClick) calls what the scene wired to it.
+/// </summary>
+public class ClickAction : MonoBehaviour
+{
+    public Action action;
+
+    void OnClick()
+    {
+        action();
+    }
 }

@@ -12,9 +12,9 @@ public static class ConstantData
 
     public static readonly int[] LevelUpRewardTable = BuildTable(0, 100);
 
-    public static readonly int[] ReleaseStep = { 1, 5, 10 };
+    public static readonly int[] ReleaseStep = { 1, 5, 10, 15 };
 
-    public static readonly int[] ReleaseNo = { 1, 2, 3 };
+    public static readonly int[] ReleaseNo = { 1, 2, 3, 4 };
 
     /// <summary>
     /// Entry i is xpStep * i * (i + 1) + coinStep * (i + 1): with xpStep 500, level 2 starts at

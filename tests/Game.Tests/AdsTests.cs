@@ -44,7 +44,7 @@ public class AdsTests : IDisposable
         EngineHost.Set(Leveling.instance, "levelCurrent", 45);
         Scenes.BuildLobby();
         EngineHost.Step();
-        var ads = UnityAdsButton.instance;
+        var ads = GameObject.Find("Video Reward").GetComponent<UnityAdsButton>();
         var button = (GameObject)EngineHost.Get(ads, "buttonObject");
         var getWindow = (MessageWindow)EngineHost.Get(ads, "getWindow");
         Assert.True(button.activeSelf);
