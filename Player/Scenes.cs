@@ -287,8 +287,35 @@ public static class Scenes
         BuildSetting(root);
         BuildTouchEffect(root);
         BuildIncentive(root);
+        BuildLoginBonus(root);
         root.SetActive(true);
         return root;
+    }
+
+    /// <summary>
+    /// The login bonus window: a day entry per day of ConstantData.LoginBonusTable.
+    /// </summary>
+    static void BuildLoginBonus(GameObject parent)
+    {
+        var go = Go(parent, "Login Bonus");
+        var bonus = go.AddComponent<LoginBonus>();
+        GameObject body;
+        var window = Window(go, "Login Bonus Window", out body, LocalizeEnum.Label16);
+        var icons = new List<LoginBonusIcon>();
+        for (int i = 0; i < ConstantData.LoginBonusTable.Length; i++)
+        {
+            var icon = Go(body, "Day " + (i + 1)).AddComponent<LoginBonusIcon>();
+            icon.dayLabel = Label(icon.gameObject, "Day");
+            icon.coinicon = Sprite(icon.gameObject, "Coin Icon", "coin_icon");
+            icon.coinNumLabel = Label(icon.gameObject, "Coin");
+            icon.coinEffect = Sprite(icon.gameObject, "Coin Effect", "login_bonus_effect");
+            icon.check = Sprite(icon.gameObject, "Check", "login_bonus_check");
+            icon.getFrame = Sprite(icon.gameObject, "Get Frame", "login_bonus_frame");
+            icon.animation = Animation(icon.gameObject, "Animation");
+            icons.Add(icon);
+        }
+        Button(body, "Close Button", LocalizeEnum.Label10);
+        Wire(bonus, "window", window, "iconList", icons);
     }
 
     /// <summary>

@@ -1,12 +1,16 @@
 /// <summary>
 /// Fixed game tables. LevelTable holds, for each level, the total XP at which it starts (ascending,
 /// level 1 at 0), and LevelUpRewardTable the coins paid on reaching that level (same index).
+/// LoginBonusTable holds the login bonus coins of each day, day 1 first; after the last day the
+/// days go round again.
 /// ReleaseStep and ReleaseNo are parallel, one entry per slot machine: the level at which the
 /// machine opens and its lobby icon number (slot_id indexes ReleaseNo).
 /// </summary>
 public static class ConstantData
 {
     public const int MaxLevel = 200;
+
+    public static readonly int[] LoginBonusTable = { 500, 1000, 1500, 2000, 3000, 4000, 5000 };
 
     public static readonly int[] LevelTable = BuildTable(500, 0);
 

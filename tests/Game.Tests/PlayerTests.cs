@@ -5,7 +5,8 @@ public class PlayerTests
 {
     /// <summary>
     /// The Player's typed commands play the game's start as on a device: the Start scene loads the
-    /// Title, a tap on login reaches the server stand-in, and the Lobby's header shows the coins.
+    /// Title, a tap on login reaches the server stand-in, and the Lobby's header shows the coins with
+    /// the day's login bonus.
     /// </summary>
     [Fact]
     public void PlayerCommandsGoFromStartThroughTitleLoginToTheLobbyWithThePlayersCoins()
@@ -29,7 +30,7 @@ public class PlayerTests
                 Assert.Contains(server.Users, u => u.generateId == MainManager.User.GenerateId);
 
                 Assert.True(Program.Run("show Header"));
-                Assert.Contains("Coin Label \"" + string.Format("{0:#,0}", 3000) + "\"", output.ToString());
+                Assert.Contains("Coin Label \"" + string.Format("{0:#,0}", 3000 + ConstantData.LoginBonusTable[0]) + "\"", output.ToString());
                 Assert.Empty(EngineHost.Errors);
                 Assert.False(Program.Run("quit"));
             }
