@@ -288,6 +288,8 @@ public static class Scenes
         BuildTouchEffect(root);
         BuildIncentive(root);
         BuildLoginBonus(root);
+        BuildSale(root, 1, connectError);
+        BuildSale(root, 2, connectError);
         root.SetActive(true);
         return root;
     }
@@ -316,6 +318,24 @@ public static class Scenes
         }
         Button(body, "Close Button", LocalizeEnum.Label10);
         Wire(bonus, "window", window, "iconList", icons);
+    }
+
+    /// <summary>
+    /// A sale of category 1 or 2: its lobby button with the time left (OpenOrConnect) and its window
+    /// with the sale's banner and buy button.
+    /// </summary>
+    static void BuildSale(GameObject parent, int category, MessageWindow connectError)
+    {
+        var sale = Go(parent, "Sale" + category).AddComponent<SaleManager>();
+        var button = Button(sale.gameObject, "Sale" + category + " Button");
+        GameObject body;
+        var window = Window(sale.gameObject, "Sale" + category + " Window", out body, LocalizeEnum.Shop2);
+        var banner = Sprite(body, "Banner");
+        var buy = Button(body, "Sale" + category + " Buy Button", LocalizeEnum.Shop6);
+        Button(body, "Close Button", LocalizeEnum.Label10);
+        Wire(sale, "category", category, "button", button, "timer", Label(button, "Timer"), "window", window,
+            "banner", banner, "billingController", buy.AddComponent<Cross.Android.BillingControllerCustom>());
+        sale.errorwindow = connectError;
     }
 
     /// <summary>

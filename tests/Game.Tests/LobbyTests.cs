@@ -93,4 +93,31 @@ public class LobbyTests : IDisposable
         Assert.Null(GameObject.Find("Roulette Button"));
         Assert.Null(GameObject.Find("Video Reward/Video Button"));
     }
+
+    [Fact]
+    public void Sales_OpenFromLoginWithTimeLeftAndTheirProduct_BuyingPaysAndEndsTheSale()
+    {
+        Boot();
+        SaveData.StarterFlag = true;
+        Login();
+        Assert.False(LoginBonus.saleCategory1OpenFlag || LoginBonus.saleCategory2OpenFlag);
+        Assert.True(Find<MessageWindow>("Sale1 Window").openFlag);
+        Assert.True(Find<MessageWindow>("Sale2 Window").openFlag);
+        Assert.Equal(BillingProductId.casino_slot_starter, Find<BillingControllerCustom>("Sale1 Buy Button").BillingProductId);
+        var buy = Find<BillingControllerCustom>("Sale2 Buy Button");
+        Assert.Equal(BillingProductId.casino_slot_limited_sale_1, buy.BillingProductId);
+        Assert.InRange(SaveData.instance.data.saleCategory2Time, 1440 * 60 - 1, 1440 * 60);
+        Assert.StartsWith("23:59:", GameObject.Find("Sale2 Button/Timer").GetComponent<UILabel>().text);
+        Assert.StartsWith("00:59:", GameObject.Find("Sale1 Button/Timer").GetComponent<UILabel>().text);
+
+        int credit = SaveData.instance.data.credit;
+        StandInStore.PayNextPurchase = true;
+        buy.gameObject.SendMessage("OnClick");
+        Assert.True(EngineHost.RunUntil(() => SaveData.instance.data.saleCategory2Time == 0));
+        EngineHost.Step();
+        Assert.Equal(credit + 35000, SaveData.instance.data.credit);
+        Assert.Null(GameObject.Find("Sale2 Button"));
+        Assert.False(Find<MessageWindow>("Sale2 Window").openFlag);
+        Assert.NotNull(GameObject.Find("Sale1 Button"));
+    }
 }
