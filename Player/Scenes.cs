@@ -287,11 +287,31 @@ public static class Scenes
         BuildSetting(root);
         BuildTouchEffect(root);
         BuildIncentive(root);
+        BuildMachineLocks(lobby);
         BuildLoginBonus(root);
         BuildSale(root, 1, connectError);
         BuildSale(root, 2, connectError);
         root.SetActive(true);
         return root;
+    }
+
+    /// <summary>
+    /// The machine list: the lobby's "Slot{id} Button" icons side by side, one per
+    /// ConstantData.ReleaseStep entry, each with its lock, and the frame of the centred machine.
+    /// </summary>
+    static void BuildMachineLocks(GameObject lobby)
+    {
+        var buttons = new List<GameObject>();
+        var locks = new List<GameObject>();
+        for (int id = 0; id < ConstantData.ReleaseStep.Length; id++)
+        {
+            var icon = lobby.transform.Find("Slot" + id + " Button").gameObject;
+            icon.transform.localPosition = new Vector3(300 * id, 0, 0);
+            buttons.Add(icon);
+            locks.Add(Sprite(icon, "Lock", "lobby_lock").gameObject);
+        }
+        Wire(lobby.GetComponent<LobbyManager>(), "slotButtonList", buttons, "lockList", locks,
+            "centerFrame", Sprite(lobby, "Center Frame", "lobby_center_frame").gameObject);
     }
 
     /// <summary>

@@ -311,6 +311,7 @@ public class BonusTests
 		Scenes.BuildMainManager();
 		EngineHost.LoadScene("Lobby");
 		EngineHost.Step();
+		EngineHost.Set(Leveling.instance, "levelCurrent", ConstantData.ReleaseStep[1]);
 
 		GameObject.Find("Lobby").SendMessage("SelectSlot", 1);
 		Assert.Equal(1, MainManager.instance.slot_id);

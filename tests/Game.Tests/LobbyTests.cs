@@ -120,4 +120,32 @@ public class LobbyTests : IDisposable
         Assert.False(Find<MessageWindow>("Sale2 Window").openFlag);
         Assert.NotNull(GameObject.Find("Sale1 Button"));
     }
+
+    [Fact]
+    public void MachineLocks_MachineAboveLevelIsLockedAndStaysShut_NewMachineCentresTheList()
+    {
+        Boot();
+        Login();
+        var lobby = Find<LobbyManager>("Lobby");
+        var locks = (List<GameObject>)EngineHost.Get(lobby, "lockList");
+        Assert.Equal(ConstantData.ReleaseStep.Select(step => step > 1), locks.Select(l => l.activeSelf));
+        Assert.Equal("Slot0 Button", GameObject.Find("Center Frame").transform.parent.name);
+        lobby.SelectSlot(1);
+        EngineHost.RunSeconds(2);
+        Assert.Equal("Lobby", Application.loadedLevelName);
+
+        SaveData.instance.data.currentXP = ConstantData.LevelTable[ConstantData.ReleaseStep[1] - 1];
+        Leveling.instance.ComputeLevelRetry();
+        Leveling.instance.CloseLevelUpWindow();
+        Leveling.instance.GoLobby();
+        Assert.True(EngineHost.RunUntil(() => !lobby));
+        EngineHost.Step(2);
+        lobby = Find<LobbyManager>("Lobby");
+        locks = (List<GameObject>)EngineHost.Get(lobby, "lockList");
+        Assert.Equal(ConstantData.ReleaseStep.Select(step => step > ConstantData.ReleaseStep[1]), locks.Select(l => l.activeSelf));
+        Assert.Equal("Slot1 Button", GameObject.Find("Center Frame").transform.parent.name);
+        Assert.Equal(-GameObject.Find("Slot1 Button").transform.localPosition.x, lobby.transform.localPosition.x);
+        lobby.SelectSlot(1);
+        Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Slot1"));
+    }
 }

@@ -20,5 +20,6 @@ static class TestDevice
         typeof(Incentive).GetProperty("DefaultIncentive").SetValue(null, null);
         LoginBonus.loginFlag = LoginBonus.total_login = 0;
         LoginBonus.saleCategory1OpenFlag = LoginBonus.saleCategory2OpenFlag = false;
+        LobbyManager.centerSlotNum = 1;
     }
 }
