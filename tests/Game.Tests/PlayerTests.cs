@@ -224,6 +224,7 @@ public class PlayerTests
             Assert.True(Program.Run("wait 2"));
             Assert.True(Program.Run("send Title Login"));
             EngineHost.RunSeconds(3f);
+            EngineHost.Set(Leveling.instance, "levelCurrent", ConstantData.ReleaseStep[3]);
             Assert.True(Program.Run("send Lobby SelectSlot 3"));
             EngineHost.RunSeconds(3f);
             Assert.Equal("Slot3", Application.loadedLevelName);
