@@ -112,15 +112,13 @@ public class SpinButton : MonoBehaviour
                     if (stayTime > 2.4f)
                     {
                         stayTime = 0.0f;
-                        // Counted per attempt, even when an open window blocks the spin.
-                        callbacks.total_auto_spin_count++;
 
-                        // When the count reaches zero, auto-spin is turned off but this pass still
-                        // spins once more.
+                        // When the count reaches zero, auto-spin is turned off without another spin.
                         if (autoSpinCount <= 0)
                         {
                             Screen.sleepTimeout = SleepTimeout.SystemSetting;
                             autoSpin = false;
+                            break;
                         }
 
                         bool failflg = false;
@@ -139,6 +137,7 @@ public class SpinButton : MonoBehaviour
                         if (!failflg)
                         {
                             autoSpinCount--;
+                            callbacks.total_auto_spin_count++;
 
                             Spin();
                         }
@@ -170,11 +169,11 @@ public class SpinButton : MonoBehaviour
                     if (stayTime > 0.4f)
                     {
                         stayTime = 0.0f;
-                        callbacks.total_auto_spin_count++;
                         if (autoSpinCount <= 0)
                         {
                             Screen.sleepTimeout = SleepTimeout.SystemSetting;
                             autoSpin = false;
+                            break;
                         }
                         
                         bool failflg = false;
@@ -191,6 +190,7 @@ public class SpinButton : MonoBehaviour
                         if (!failflg)
                         {
                             autoSpinCount--;
+                            callbacks.total_auto_spin_count++;
 
                             Spin();
                         }
