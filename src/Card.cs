@@ -98,10 +98,9 @@ public class Card : MonoBehaviour
 
     public void Next()
     {
-        manager.OpenEnd(this);
-        // Runs after OpenEnd, so it overrides modes set there: Result from an End card, and Deal
-        // from a Next card, which unlocks clicks mid-deal.
+        // Set before OpenEnd, so the Result of an End card and the Deal of a Next card stand.
         manager.mode = BonusGameBase.Mode.Stay;
+        manager.OpenEnd(this);
     }
 
     public void OnClick()
