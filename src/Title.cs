@@ -79,8 +79,8 @@ public class Title : MonoBehaviour
             }
 
             // The second sale also will not reopen when the stored sale ID already equals the
-            // offered category ID.
-            if (loginJson.user.sale_category2_id > 0 && SaveData.instance.data.saleCategory2Time <= 0 && SaveData.instance.data.saleCategory2SaleID != loginJson.user.sale_category2_id)
+            // offered sale ID.
+            if (loginJson.user.sale_category2_id > 0 && SaveData.instance.data.saleCategory2Time <= 0 && SaveData.instance.data.saleCategory2SaleID != loginJson.user.sale_category2_sale_id)
             {
                 SaveData.SaleCategory2ID = loginJson.user.sale_category2_id;
 
