@@ -738,9 +738,9 @@ public class SlotGameCallbacks : MonoBehaviour
         MainManager.instance.DisplayInterstitial();
 
 
-        // If the session spent enough and the random roll hits, the total-bet game is offered
-        // instead of leaving, and no session log is sent.
-        if (total_in_coin >= 7000 * coinDown && UnityEngine.Random.Range(0, 100) < ServerDate.CoinReturnParcent)
+        // If the session spent enough, the store has started (its window can open) and the random
+        // roll hits, the total-bet game is offered instead of leaving, and no session log is sent.
+        if (total_in_coin >= 7000 * coinDown && JALNEDOR.Purchase.PurchaseManager.IsInitialized == JALNEDOR.Purchase.PurchaseManager.InitializeStatus.Complete && UnityEngine.Random.Range(0, 100) < ServerDate.CoinReturnParcent)
         {
             // Rounds to hundreds: 12345 becomes 12300 and 12360 becomes 12400.
             MainManager.instance.GetTotalBetGame((int)Round(total_in_coin, -2, MidpointRounding.AwayFromZero));
