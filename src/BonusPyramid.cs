@@ -267,13 +267,8 @@ public class BonusPyramid : BonusGameBase
 
     public void OpenAllEnd(PyramidItem item)
     {
-        // Every revealed coin tile pays out, not just the one that was picked.
+        // Revealed tiles are only shown; only the picked ones pay.
         openAllCount--;
-
-        if (item.type == Type.Coin)
-        {
-            coin += item.num;
-        }
 
         if (openAllCount <= 0)
         {

@@ -67,10 +67,9 @@ public class PyramidItem : MonoBehaviour
         switch (type)
         {
             case BonusPyramid.Type.Coin:
-                // The label shows the unrounded amount while the payout is rounded to tens, e.g.
-                // 125 shown, 130 paid.
-                numLabel.text = num.ToString();
+                // The payout is rounded to tens, e.g. 125 becomes 130, and the label shows it.
                 this.num = (int)Round(num, -1, MidpointRounding.AwayFromZero);
+                numLabel.text = this.num.ToString();
                 ColorUtility.TryParseHtmlString("#FF8E00FF",out color);
                 break;
             case BonusPyramid.Type.Next:

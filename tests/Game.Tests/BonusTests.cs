@@ -190,7 +190,8 @@ public class BonusTests
 		for (int taps = 0; taps < 12 && !result.openFlag; taps++)
 		{
 			int row = game.steps;
-			Tap(rows[row].First(i => !i.openFlag), 2.5f);
+			// Coins first: tiles revealed after a Next do not pay.
+			Tap(rows[row].OrderBy(i => i.type).First(i => !i.openFlag), 2.5f);
 			if (row < 4 && game.steps > row)
 			{
 				// A Next reveals the rest of its row before the row moves up.
