@@ -74,8 +74,10 @@ public class SlotGameCallbacks : MonoBehaviour
             effect.bonusController = bonusController;
         }
 
-        // Slot.specialFlag is static and outlives this scene, so it is reset on every entry; only
-        // slot_id 0 can start with it set, and only while ChangeProbabilityCount is above zero.
+        // Slot.specialFlag and SlotEffect.effectPlayFlag are static and outlive this scene, so they are
+        // reset on every entry; only slot_id 0 can start with specialFlag set, and only while
+        // ChangeProbabilityCount is above zero.
+        SlotEffect.effectPlayFlag = false;
         if (MainManager.instance.slot_id == 0)
         {
             //サキュバスの場合横星スタート
@@ -167,7 +169,7 @@ public class SlotGameCallbacks : MonoBehaviour
         }
         else
         {
-            if(!MainManager.instance.mainBGM.isPlaying)
+            if(SaveData.SettingBGM && !MainManager.instance.mainBGM.isPlaying)
             {
                 MainManager.instance.mainBGM.Play();
             }
@@ -569,7 +571,7 @@ public class SlotGameCallbacks : MonoBehaviour
                 else if(freeSpinNumber > 0 && bigFlag == true)
                 {
                     effect.StartFreeSpin(freeSpinNumber);
-                    slot.freeSpinNumber += slot.freeSpinAddNumberList[win.maxMatchesOnScatter - 1];
+                    slot.freeSpinNumber += freeSpinNumber;
                     
                     freeSpinNumber = 0;
                     effectflg = true;
