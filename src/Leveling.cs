@@ -202,5 +202,7 @@ public class Leveling : MonoBehaviour {
              "string03", string.Empty,
              "string04", string.Empty,
              "string05", string.Empty);
+        SaveData.instance.data.credit = slotcallBack.slot.refs.credits.credits;
+        SaveData.instance.Save();
     }
 }
