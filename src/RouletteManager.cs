@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 public class RouletteManager : MonoBehaviour
 {
@@ -155,20 +156,20 @@ public class RouletteManager : MonoBehaviour
 	public MessageWindow FirstRouletTimerWindow;
 
 	/// <summary>
-	/// Fills 18 entries for wheel 1, each with weight 1 and a prize of 1000 × its id, so 1000 up to
-	/// 18000.
+	/// Fills the same 18 entries for each of wheels 1 to 4, each with weight 1 and a prize of
+	/// 1000 × its id, so 1000 up to 18000.
 	/// </summary>
 	void Start()
 	{
 		roulette_list.Clear();
-		for (int i = 0; i < 18; i++) 
+		for (int i = 0; i < 18 * 4; i++) 
 		{
 			RouletteList raderInfo = new RouletteList();
 
-			raderInfo.id = i + 1;
-			raderInfo.r_id = 1;
+			raderInfo.id = i % 18 + 1;
+			raderInfo.r_id = i / 18 + 1;
 			raderInfo.weight = 1;
-			raderInfo.e_vol = 1000 * (i + 1);
+			raderInfo.e_vol = 1000 * (i % 18 + 1);
 
 			roulette_list.Add (raderInfo);
 		}
@@ -371,6 +372,7 @@ public class RouletteManager : MonoBehaviour
 	{
 		int itemNum = categoryList[targetNo].itemNum;
 		SaveData.instance.data.credit += itemNum;
+		Header.GetCoin();
 	}
 
 	/// <summary>
@@ -400,7 +402,6 @@ public class RouletteManager : MonoBehaviour
 	{
 		activeFalseObject.SetActive(false);
 		fillterPanelObject.SetActive(false);
-		GetItem(true);
 	}
 
 
@@ -578,7 +579,7 @@ public class RouletteManager : MonoBehaviour
 		RouletteBonusCount--;
 
 		// 当選確率
-		randomPercentage = UnityEngine.Random.value * 100.0f;
+		randomPercentage = UnityEngine.Random.value * categoryList.Sum(c => c.percentage);
 		
 		float percentageMax = 0.0f;
 		var itemPercentage = GetEqualPercentage(100.0f);
@@ -593,7 +594,7 @@ public class RouletteManager : MonoBehaviour
 				percentageMax = 100.0f;
 			}
 
-			// randomPercentage is 0 to 100 and is checked against running sums of the weights;
+			// randomPercentage is within the weights' total and is checked against their running sums;
 			// with the equal flag on, a random angle inside the chosen slice is used.
 			if (randomPercentage < percentageMax)
 			{
