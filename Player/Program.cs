@@ -215,7 +215,7 @@ public static class Program
     }
 
     /// <summary>
-    /// The screen: the active hierarchy with each label's text and each sprite's name.
+    /// The screen: the active hierarchy with each label's text, each sprite's name and each sound playing.
     /// </summary>
     static void Show(string name)
     {
@@ -238,6 +238,7 @@ public static class Program
         foreach (var label in go.GetComponents<UILabel>()) text.Append(" \"").Append(label.text).Append('"');
         foreach (var sprite in go.GetComponents<UISprite>()) text.Append(" [").Append(sprite.spriteName).Append(']');
         foreach (var credits in go.GetComponents<SlotCredits>()) text.Append(" credits ").Append(credits.credits);
+        foreach (var audio in go.GetComponents<AudioSource>()) if (audio.isPlaying) text.Append(" (playing)");
         Output.WriteLine(text);
         for (int i = 0; i < go.transform.childCount; i++)
         {
