@@ -17,13 +17,7 @@ public class SlipTests
 
 	static void Open(int slotId)
 	{
-		TestDevice.Reset(Path.Combine(Path.GetTempPath(), "slip-" + Guid.NewGuid().ToString("N")));
-		EngineHost.Output = null;
-		SlotEffect.effectPlayFlag = false;
-		Scenes.RegisterAll();
-		EngineHost.Build(() => Scenes.BuildMainManager());
-		EngineHost.LoadScene("Slot" + slotId);
-		EngineHost.Step(2);
+		SlotTests.Open(slotId);
 		slot = GameObject.Find("SlotManager").GetComponent<Slot>();
 		callbacks = slot.GetComponent<SlotGameCallbacks>();
 		button = GameObject.Find("Spin Button").GetComponent<SpinButton>();

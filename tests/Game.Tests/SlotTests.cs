@@ -15,11 +15,10 @@ public class SlotTests
 	static SpinButton button;
 	static SlotCredits credits;
 
-	static void Open(int slotId = 0)
+	internal static void Open(int slotId = 0)
 	{
 		TestDevice.Reset(Path.Combine(Path.GetTempPath(), "slot-" + Guid.NewGuid().ToString("N")));
 		EngineHost.Output = null;
-		SlotEffect.effectPlayFlag = false;
 		Scenes.RegisterAll();
 		EngineHost.Build(() => Scenes.BuildMainManager());
 		EngineHost.LoadScene("Slot" + slotId);
