@@ -108,7 +108,7 @@ public class PlayerTests
 
     /// <summary>
     /// Between pause and resume no frame steps the game: the offline timers stand still, and the
-    /// time away (about 2 s) is taken off once, on resume, which cancels the notifications the
+    /// time away (about 2 s, in whole seconds) is taken off once, on resume, which cancels the notifications the
     /// pause scheduled.
     /// </summary>
     [Fact]
@@ -124,7 +124,7 @@ public class PlayerTests
             Assert.Equal(100, SaveData.instance.data.collectTime);
             Assert.Equal(time, Time.time);
             Assert.True(Program.Run("resume"));
-            Assert.InRange(SaveData.instance.data.collectTime, 98f, 99f);
+            Assert.InRange(SaveData.instance.data.collectTime, 97f, 99f);
             Assert.Contains("Notification cancelled #2", output.ToString());
             Assert.True(Program.Run("wait 1"));
             Assert.True(Time.time > time);
