@@ -134,7 +134,7 @@ public class BonusCardGame : BonusGameBase
         // End is rolled before Next, and Next before the value draw, so each outcome's real rate
         // is lower than its table figure. The last card of a deal is Next unless it is End (End in
         // the last tier, which has no Next), so every round ends.
-        if (CheckEnd() || hierarchy == 5 && cardCount == cardList.Count - 1)
+        if (CheckEnd() || hierarchy == hierarchyEndProbability.Length - 1 && cardCount == cardList.Count - 1)
         {
             card.type = Type.End;
 
