@@ -99,7 +99,7 @@ public class BonusSelect16Item : BonusGameBase
 
 	/// <summary>
 	/// TouchUp can raise touchcount here, so the reveal of the rest only starts once picks are used
-	/// up.
+	/// up, or once no item is left closed.
 	/// </summary>
 	public void OpenEnd(SelectItem item){
 		switch (item.type) {
@@ -113,18 +113,22 @@ public class BonusSelect16Item : BonusGameBase
 			magnification+=item.num;
 			break;
 		}
-		// allcount counts the pending reveals; each one reports back through OpenAllEnd.
-		if (touchcount <= 0) {
+		// allcount counts the pending reveals; each one reports back through OpenAllEnd. With none
+		// left closed, nothing reports back, so the result follows at once.
+		if (touchcount <= 0 || itemList.TrueForAll (i => i.openFlag)) {
 			for (int i = 0; i < itemList.Count; i++) {
 				if (!itemList [i].openFlag) {
 					itemList [i].OpenAll ();
 					allcount++;
 				}
 			}
+			if (allcount <= 0) {
+				endflag = true;
+			}
 		}
 	}
 	/// <summary>
-	/// If no item was left closed, allcount stays zero and endflag is never set here.
+	/// Counts down the pending reveals; the last one starts the wait for the result.
 	/// </summary>
 	public void OpenAllEnd(){
 		allcount--;

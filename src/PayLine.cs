@@ -41,7 +41,7 @@ public class PayLine : MonoBehaviour {
             paylineObject.sprite.spriteName = "line_" + slot.numberOfReels + "x" + height + "_" + paylineList[i];
             paylineObject.transform.parent = paylineBase.transform.parent;
             paylineObject.transform.localScale = Vector3.one;
-            paylineObject.name = "Block" + i % 10 + 1 + "_" + i / 10;
+            paylineObject.name = "Block" + (i % 10 + 1) + "_" + i / 10;
             // Ten diagrams per row, spaced 76.5 apart across and 65 apart downward. For example, i
             // = 13 goes to column 3 of row 1.
             paylineObject.transform.localPosition = new Vector3(paylineBase.transform.localPosition.x + 76.5f * (i % 10), paylineBase.transform.localPosition.y - 65f * (i / 10));

@@ -297,18 +297,17 @@ public class SlotEffect : MonoBehaviour
 					{
 						//演出終わり
 						ef_BigWin.SetTrigger("Effect Close");
-						// Both counters are reset here so the next payout effect starts from zero.
-						// Update keeps polling until the animator reaches the Close state.
+						// The animator stays in the Win state until its close transition ends, so
+						// the payout counter is kept, and cleared only on close, so the label does not
+						// count up again meanwhile. Update keeps polling until the Close state ends.
 						animationTime = 0.0f;
-						animationNum = 0;
 					}
 				}
 			}
 			//演出が終わったら非アクティブ化
 			else if (ef_BigWinstate.nameHash == Animator.StringToHash("Base Layer.Effect Close") && ef_BigWinstate.normalizedTime >= 1)
 			{
-				// The counter is cleared again on close, which also covers a close reached without
-				// passing through the hold branch.
+				// The counter is cleared on close, so the next payout effect starts from zero.
 				animationNum = 0;
 				ef_BigWin.gameObject.SetActive(false);
 				ef_BigWinFlag = false;
@@ -358,7 +357,6 @@ public class SlotEffect : MonoBehaviour
 						//演出終わり
 						ef_MegaWin.SetTrigger("Effect Close");
 						animationTime = 0.0f;
-						animationNum = 0;
 					}
 				}
 			}
@@ -420,7 +418,6 @@ public class SlotEffect : MonoBehaviour
 						//演出終わり
 						ef_FreeSpinWin.SetTrigger("Effect Close");
 						animationTime = 0.0f;
-						animationNum = 0;
 					}
 				}
 			}
@@ -477,7 +474,6 @@ public class SlotEffect : MonoBehaviour
 						//演出終わり
 						ef_BonusGameWin.SetTrigger("Effect Close");
 						animationTime = 0.0f;
-						animationNum = 0;
 					}
 				}
 			}

@@ -113,11 +113,16 @@ public class SpinButton : MonoBehaviour
                     {
                         stayTime = 0.0f;
 
-                        // When the count reaches zero, auto-spin is turned off without another spin.
+                        // When the count reaches zero, auto-spin is turned off without another spin
+                        // and the base reel timings come back.
                         if (autoSpinCount <= 0)
                         {
                             Screen.sleepTimeout = SleepTimeout.SystemSetting;
                             autoSpin = false;
+                            slot.spinTime = spintimeBase;
+                            slot.spinTimeIncPerReel = spinTimeIncPerReelBase;
+                            slot.spinningSpeed = spinningSpeedBase;
+                            slot.easeOutTime = easeOutTimeBase;
                             break;
                         }
 
@@ -173,6 +178,10 @@ public class SpinButton : MonoBehaviour
                         {
                             Screen.sleepTimeout = SleepTimeout.SystemSetting;
                             autoSpin = false;
+                            slot.spinTime = spintimeBase;
+                            slot.spinTimeIncPerReel = spinTimeIncPerReelBase;
+                            slot.spinningSpeed = spinningSpeedBase;
+                            slot.easeOutTime = easeOutTimeBase;
                             break;
                         }
                         
@@ -292,7 +301,8 @@ public class SpinButton : MonoBehaviour
     }
 
     /// <summary>
-    /// Tapping during auto-spin stops it and restores the base reel timings instead of spinning.
+    /// Tapping during auto-spin stops it and restores the base reel timings and the screen timeout
+    /// instead of spinning.
     /// </summary>
     public void SpinTap()
     {
@@ -302,6 +312,7 @@ public class SpinButton : MonoBehaviour
         }
         else
         {
+            Screen.sleepTimeout = SleepTimeout.SystemSetting;
             autoSpin = false;
             slot.spinTime = spintimeBase;
             slot.spinTimeIncPerReel = spinTimeIncPerReelBase;

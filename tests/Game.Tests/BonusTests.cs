@@ -203,16 +203,12 @@ public class BonusTests
 		Pays(game, Bet * (1 + 3));
 	}
 
-	[Fact]
-	public void PickRound_ThreeTapsPlusTouchUp_RestRevealed_PaysTappedCoinsTimesMultiplier()
+	/// <summary>A pick round whose items hold these prizes, in every compensation set.</summary>
+	static BonusSelect16Item PickGame(List<SelectItem> items, BonusSelect16Item.Type[] types, int[] nums)
 	{
-		var items = new List<SelectItem>();
-		var game = Game<BonusSelect16Item>(g =>
+		return Game<BonusSelect16Item>(g =>
 		{
 			var set = new List<BonusSelect16Item.Target>();
-			var types = new[] { BonusSelect16Item.Type.TouchUp, BonusSelect16Item.Type.Magnification, BonusSelect16Item.Type.Coin,
-				BonusSelect16Item.Type.Coin, BonusSelect16Item.Type.Coin, BonusSelect16Item.Type.Coin };
-			var nums = new[] { 1, 2, 1, 2, 5, 5 };
 			for (int i = 0; i < types.Length; i++)
 			{
 				var item = Add<SelectItem>(g.gameObject);
@@ -223,6 +219,14 @@ public class BonusTests
 			Wire(g, "itemList", items);
 			for (int s = 1; s <= 5; s++) Wire(g, "compensationSet" + s, set);
 		});
+	}
+
+	[Fact]
+	public void PickRound_ThreeTapsPlusTouchUp_RestRevealed_PaysTappedCoinsTimesMultiplier()
+	{
+		var items = new List<SelectItem>();
+		var game = PickGame(items, new[] { BonusSelect16Item.Type.TouchUp, BonusSelect16Item.Type.Magnification, BonusSelect16Item.Type.Coin,
+			BonusSelect16Item.Type.Coin, BonusSelect16Item.Type.Coin, BonusSelect16Item.Type.Coin }, new[] { 1, 2, 1, 2, 5, 5 });
 		Func<BonusSelect16Item.Type, int, SelectItem> find = (type, num) => items.First(i => i.type == type && i.num == num && !i.openFlag);
 
 		Tap(find(BonusSelect16Item.Type.TouchUp, 1), 0.6f);
@@ -234,6 +238,17 @@ public class BonusTests
 		Assert.All(items, i => Assert.True(i.openFlag));
 		Assert.Equal(string.Format("{0:#,0}", 5 * Bet), items.First(i => i.num == 5 * Bet).GetComponentInChildren<UILabel>().text);
 		Pays(game, (Bet + 2 * Bet) * 2);
+	}
+
+	[Fact]
+	public void PickRound_EveryItemOpenWithTouchesLeft_ShowsTheResult()
+	{
+		var items = new List<SelectItem>();
+		var game = PickGame(items, new[] { BonusSelect16Item.Type.TouchUp, BonusSelect16Item.Type.Coin, BonusSelect16Item.Type.Coin },
+			new[] { 1, 1, 2 });
+		foreach (var item in items.OrderBy(i => i.type == BonusSelect16Item.Type.TouchUp ? 0 : 1).ToList()) Tap(item, 0.6f);
+		Assert.Equal(1, game.touchcount);
+		Pays(game, 3 * Bet);
 	}
 
 	[Fact]

@@ -47,7 +47,9 @@ public class SlipTests
 		// Level 10: the next level is 10,000 XP away, so no level-up window stops the 50 spins.
 		SaveData.instance.data.currentXP = ConstantData.LevelTable[9];
 		Leveling.instance.ComputeLevelRetry();
+		float spinTime = slot.spinTime;
 		button.AutoSpin50();
+		Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
 		Assert.True(EngineHost.RunUntil(() => button.autoSpinCount == 40, 60));
 		var shop = Field<MessageWindow>(callbacks, "shopWindow");
 		shop.Open();
@@ -57,6 +59,15 @@ public class SlipTests
 		EngineHost.RunSeconds(5);
 		Assert.Equal(10000 - 50 * Bet, slot.refs.credits.credits);
 		Assert.Equal(50, callbacks.total_auto_spin_count);
+		// Run out, auto-spin gives back the reels' own timing and the screen's sleep.
+		Assert.Equal(spinTime, slot.spinTime);
+		Assert.Equal(SleepTimeout.SystemSetting, Screen.sleepTimeout);
+
+		// A tap stops it the same way.
+		button.AutoSpin100();
+		EngineHost.RunSeconds(1);
+		button.SpinTap();
+		Assert.Equal(SleepTimeout.SystemSetting, Screen.sleepTimeout);
 	}
 
 	[Fact]
