@@ -75,10 +75,12 @@ namespace Cross {
                         case DelayType.Week:
                             delayMillis = delayMillis * 1000 * 60 * 60 * 24 * 7;
                             break;
-                        // A month is counted as 30 days. Year matches no case, so its value is
-                        // treated as raw milliseconds.
+                        // A month is counted as 30 days, a year as 365.
                         case DelayType.Month:
                             delayMillis = delayMillis * 1000 * 60 * 60 * 24 * 30;
+                            break;
+                        case DelayType.Year:
+                            delayMillis = delayMillis * 1000 * 60 * 60 * 24 * 365;
                             break;
                     }
                     long when = CurrentTimeMillis + delayMillis;

@@ -155,11 +155,10 @@ namespace JALNEDOR
 
             //期間
             DateTime startTime;
-            // A null start or end means no bound on that side. Strings are parsed as local time
-            // and compared with DateTime.Now.
-            if (incentiveDto.start != null)
+            // A null, empty or unreadable start or end means no bound on that side. Strings are
+            // parsed as local time and compared with DateTime.Now.
+            if (DateTime.TryParse(incentiveDto.start, out startTime))
             {
-                startTime = DateTime.Parse(incentiveDto.start);
                 if (startTime > DateTime.Now)
                 {
                     return false;
@@ -167,9 +166,8 @@ namespace JALNEDOR
             }
 
             DateTime endTime;
-            if (incentiveDto.end != null)
+            if (DateTime.TryParse(incentiveDto.end, out endTime))
             {
-                endTime = DateTime.Parse(incentiveDto.end);
                 if (endTime < DateTime.Now)
                 {
                     return false;

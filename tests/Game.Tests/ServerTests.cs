@@ -252,7 +252,7 @@ public class ServerTests : IDisposable
         Assert.Equal(JsonConnectionStatus.Failure, login.CurrentStatus);
 
         server.Stop();
-        Assert.Equal(JsonConnectionStatus.JsonLack, Fails(server.Address + "user/Login"));
+        Assert.Equal(JsonConnectionStatus.WWWError, Fails(server.Address + "user/Login"));
     }
 
     static JsonConnectionStatus Fails(string url, float timeLimit = 5)
@@ -293,11 +293,12 @@ public class ServerTests : IDisposable
             Entry(4, 4, end: DateTime.Now.AddDays(-1).ToString("s")),
             Entry(5, 5, language: "!english", start: DateTime.Now.AddDays(-1).ToString("s"), firstView: 1, interval: 2),
             Entry(6, 6, interval: -1),
+            Entry(7, 7, start: "", end: "not a date"),
         });
         IncentiveJson fetched = null;
         var incentive = new Incentive(j => fetched = j);
         Assert.True(EngineHost.RunUntil(() => fetched != null));
-        Assert.Equal(6, incentive.IncentiveDtoList.Count);
+        Assert.Equal(7, incentive.IncentiveDtoList.Count);
 
         var probe = new Probe();
         IncentiveDto dto;
@@ -310,6 +311,8 @@ public class ServerTests : IDisposable
 
         incentive.Last(incentive.IncentiveDtoList[4]);
         Assert.Equal(new[] { false, false }, new[] { 5, 5 }.Select(judge));
+        // An empty or unreadable start or end is no bound.
+        Assert.True(judge(7));
     }
 
     [Fact]

@@ -92,7 +92,8 @@ namespace JALNEDOR.Json
             bool error = false;
             try
             {
-                if (!this.IsJson(www))
+                // A transport error is told apart below, as WWWError, not as a missing JSON reply.
+                if (string.IsNullOrEmpty(www.error) && !this.IsJson(www))
                 {
                     error = true;
                     this.CurrentStatus = JsonConnectionStatus.JsonLack;
@@ -118,7 +119,11 @@ namespace JALNEDOR.Json
                 if (result == null)
                 {
                     error = true;
-                    this.CurrentStatus = JsonConnectionStatus.Failure;
+                    // GetJsonObject has already told a deserialization failure.
+                    if (this.CurrentStatus != JsonConnectionStatus.JsonDeserializationFailure)
+                    {
+                        this.CurrentStatus = JsonConnectionStatus.Failure;
+                    }
                     if (failure != null)
                     {
                         failure();
