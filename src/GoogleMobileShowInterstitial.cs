@@ -63,10 +63,11 @@ public class GoogleMobileShowInterstitial :MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Builds and loads a new ad object, replacing the current one along with its handlers.
+	/// Builds and loads a new ad object, replacing the current one, which is destroyed first.
 	/// </summary>
 	public void showInterstialAd(string parcentage)
 	{
+		interstitial.Destroy();
 		RequestInterstitial();
 	}
 

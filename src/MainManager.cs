@@ -97,6 +97,10 @@ public class MainManager : MonoBehaviour, JALNEDOR.Purchase.IPurchaseListener {
 	private void Awake()
 	{
 		InitInstance();
+		// A later copy, being destroyed, sets nothing up again.
+		if (instance != this) {
+			return;
+		}
 		User = new JALNEDOR.User ();
 
 		var refe = new JALNEDOR.Referrer ();
@@ -1033,14 +1037,14 @@ public class MainManager : MonoBehaviour, JALNEDOR.Purchase.IPurchaseListener {
 		// Two rolls of 0–99. The first decides whether any ad is shown. The second picks the
 		// network: AdMob takes the first share, and after subtracting it AppLovin takes the next
 		// share. Rolls past both shares show nothing.
-		if (UnityEngine.Random.Range(0, 100) <= ServerDate.InterstitialProbability) {
+		if (UnityEngine.Random.Range(0, 100) < ServerDate.InterstitialProbability) {
 			int rand = UnityEngine.Random.Range(0, 100);
-			if(rand <= ServerDate.InterstitialAdmob) {
+			if(rand < ServerDate.InterstitialAdmob) {
 				GoogleMobileShowInterstitial.ShowInterstitial();
 				return;
 			} else {
 				rand -= ServerDate.InterstitialAdmob;
-				if(rand <= ServerDate.InterstitialAppLovin) {
+				if(rand < ServerDate.InterstitialAppLovin) {
 					instance.AppLovinDisplayInterstitial();
 					return;
 				}

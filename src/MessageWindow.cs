@@ -397,7 +397,8 @@ public class MessageWindow : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Called by iTween by name; the window is deactivated only here, after the close animation.
+	/// Called by iTween by name; the window is deactivated only here, after the close animation, and
+	/// put back in its rest pose.
 	/// </summary>
 	void CloseTweenComplete()
 	{
@@ -422,6 +423,9 @@ public class MessageWindow : MonoBehaviour
 		}
 
 		window.SetActive(false);
+		// Back to the rest pose, so an open of another type does not start where this close ended.
+		window.transform.localPosition = defaultPosition;
+		window.transform.localScale = defaultScale;
 	}
 
 	public void Open()

@@ -24,15 +24,15 @@ public class SceneManager2:MonoBehaviour
     public static SceneManager2 instance { get; private set; }
 
     /// <summary>
-    /// Only the first instance survives; a later copy removes just this component, so its
-    /// GameObject stays in the new scene.
+    /// Only the first instance survives; a later copy removes its whole GameObject, so no second
+    /// loading object or fade panel stays in the new scene.
     /// </summary>
     private void Awake ()
     {
         // シングルトン処理
         if( instance != null )
         {
-            Destroy( this );
+            Destroy( this.gameObject );
             return;
         }
         instance = this;

@@ -103,12 +103,12 @@ public class AdsTests : IDisposable
         Assert.True(Logged("AdMob interstitial interstitial: show"));
         Assert.False(Logged("AppLovin: show"));
 
-        ServerDate.InterstitialAdmob = -1;
+        ServerDate.InterstitialAdmob = 0;
         ServerDate.InterstitialAppLovin = 100;
         main.DisplayInterstitial();
         Assert.True(Logged("AppLovin: show interstitial"));
 
-        ServerDate.InterstitialProbability = -1;
+        ServerDate.InterstitialProbability = 0;
         int shown = EngineHost.Log.Count(l => l.Contains("show"));
         main.DisplayInterstitial();
         Assert.Equal(shown, EngineHost.Log.Count(l => l.Contains("show")));

@@ -73,6 +73,14 @@ public class EngineTests
 		Assert.True(fade.alpha < 0.01f);
 		EngineHost.RunSeconds(2);
 		Assert.Equal("Title", Application.loadedLevelName);
+
+		// Back at the Start scene, its second manager object goes with its loading panel.
+		var kept = scenes;
+		kept.Load("Start");
+		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Start", 2));
+		EngineHost.Step();
+		Assert.Same(kept, SceneManager2.instance);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "MainManager");
 		Assert.Empty(EngineHost.Errors);
 	}
 
@@ -327,6 +335,11 @@ public class EngineTests
 			manager = main.AddComponent<MainManager>();
 		});
 		Assert.Same(manager, MainManager.instance);
+		// A second copy of the object goes without setting the game up again.
+		var user = MainManager.User;
+		EngineHost.Build(() => new GameObject("MainManager").AddComponent<MainManager>());
+		Assert.Same(manager, MainManager.instance);
+		Assert.Same(user, MainManager.User);
 
 		manager.Rate();
 		Assert.True(SaveData.RateFlag);

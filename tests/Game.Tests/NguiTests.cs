@@ -71,6 +71,12 @@ public class NguiTests
 			Assert.Equal(new[] { "opened", "closed" }, receiver.calls);
 			Assert.False(companion.activeSelf);
 			Assert.False(mw.openFlag);
+
+			// Opened again without a tween, it stands in its rest pose, whatever the close did.
+			mw.openTweenType = MessageWindow.TweenType.None;
+			mw.Open();
+			Assert.Equal(new Vector3(10, 20, 0), window.transform.localPosition);
+			Assert.Equal(1f, window.transform.localScale.y, 3);
 		}
 	}
 

@@ -263,7 +263,7 @@ public class PlayerTests
             Assert.True(Program.Run("wait 2"));
             ServerDate.InterstitialProbability = 100;
             ServerDate.InterstitialAppLovin = 100;
-            foreach (int admob in new[] { 100, -1 })
+            foreach (int admob in new[] { 100, 0 })
             {
                 ServerDate.InterstitialAdmob = admob;
                 MainManager.instance.DisplayInterstitial();

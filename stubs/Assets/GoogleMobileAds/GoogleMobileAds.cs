@@ -65,6 +65,12 @@ namespace GoogleMobileAds.Api
 
         public bool IsLoaded() { return loaded; }
 
+        public void Destroy()
+        {
+            loaded = false;
+            EngineHost.Print(name + ": destroyed");
+        }
+
         public void Show()
         {
             if (!loaded)
