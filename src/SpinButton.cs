@@ -113,16 +113,11 @@ public class SpinButton : MonoBehaviour
                     {
                         stayTime = 0.0f;
 
-                        // When the count reaches zero, auto-spin is turned off without another spin
-                        // and the base reel timings come back.
+                        // When the count reaches zero, auto-spin stops as a tap stops it, without
+                        // another spin.
                         if (autoSpinCount <= 0)
                         {
-                            Screen.sleepTimeout = SleepTimeout.SystemSetting;
-                            autoSpin = false;
-                            slot.spinTime = spintimeBase;
-                            slot.spinTimeIncPerReel = spinTimeIncPerReelBase;
-                            slot.spinningSpeed = spinningSpeedBase;
-                            slot.easeOutTime = easeOutTimeBase;
+                            SpinTap();
                             break;
                         }
 
@@ -176,12 +171,7 @@ public class SpinButton : MonoBehaviour
                         stayTime = 0.0f;
                         if (autoSpinCount <= 0)
                         {
-                            Screen.sleepTimeout = SleepTimeout.SystemSetting;
-                            autoSpin = false;
-                            slot.spinTime = spintimeBase;
-                            slot.spinTimeIncPerReel = spinTimeIncPerReelBase;
-                            slot.spinningSpeed = spinningSpeedBase;
-                            slot.easeOutTime = easeOutTimeBase;
+                            SpinTap();
                             break;
                         }
                         
