@@ -61,48 +61,48 @@ public class ChargeBankManager : MonoBehaviour {
         // the product id. For example, at level 45 (rate 2), 100,000 coins is above 39,998 and
         // 94,398 but within 140,248, so it lands in tier 3.
         if(SaveData.instance.data.betBank <= 19999 * rate) {
-            // SettingLanguage 0 shows yen prices; any other value shows dollar prices.
-            priceLabel.text = SaveData.SettingLanguage != 0 ? "$0.99":"¥120";
+            // Japanese shows yen prices; any other language shows dollar prices.
+            priceLabel.text = SaveData.SettingLanguage != SaveData.Language.Japanese ? "$0.99":"¥120";
             billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_bank_1;
         }
         else if(SaveData.instance.data.betBank <= 47199 * rate) {
-            priceLabel.text = SaveData.SettingLanguage != 0 ? "$1.99":"¥240";
+            priceLabel.text = SaveData.SettingLanguage != SaveData.Language.Japanese ? "$1.99":"¥240";
             billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_bank_2;
         }
         else if(SaveData.instance.data.betBank <= 70124 * rate) {
-            priceLabel.text = SaveData.SettingLanguage != 0 ? "$3.99":"¥480";
+            priceLabel.text = SaveData.SettingLanguage != SaveData.Language.Japanese ? "$3.99":"¥480";
             billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_bank_3;
         }
         else if(SaveData.instance.data.betBank <= 95999 * rate) {
-            priceLabel.text = SaveData.SettingLanguage != 0 ? "$5.99":"¥720";
+            priceLabel.text = SaveData.SettingLanguage != SaveData.Language.Japanese ? "$5.99":"¥720";
             billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_bank_4;
         }
         else if(SaveData.instance.data.betBank <= 148499 * rate) {
-            priceLabel.text = SaveData.SettingLanguage != 0 ? "$7.99":"¥960";
+            priceLabel.text = SaveData.SettingLanguage != SaveData.Language.Japanese ? "$7.99":"¥960";
             billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_bank_5;
         }
         else if(SaveData.instance.data.betBank <= 236599 * rate) {
-            priceLabel.text = SaveData.SettingLanguage != 0 ? "$12.99":"¥1600";
+            priceLabel.text = SaveData.SettingLanguage != SaveData.Language.Japanese ? "$12.99":"¥1600";
             billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_bank_6;
         }
         else if(SaveData.instance.data.betBank <= 346874 * rate) {
-            priceLabel.text = SaveData.SettingLanguage != 0 ? "$16.99":"¥2000";
+            priceLabel.text = SaveData.SettingLanguage != SaveData.Language.Japanese ? "$16.99":"¥2000";
             billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_bank_7;
         }
         else if(SaveData.instance.data.betBank <= 499999 * rate) {
-            priceLabel.text = SaveData.SettingLanguage != 0 ? "$27.99":"¥3400";
+            priceLabel.text = SaveData.SettingLanguage != SaveData.Language.Japanese ? "$27.99":"¥3400";
             billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_bank_8;
         }
         else if(SaveData.instance.data.betBank <= 824999 * rate) {
-            priceLabel.text = SaveData.SettingLanguage != 0 ? "$38.99":"¥4700";
+            priceLabel.text = SaveData.SettingLanguage != SaveData.Language.Japanese ? "$38.99":"¥4700";
             billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_bank_9;
         }
         else if(SaveData.instance.data.betBank <= 1209999 * rate) {
-            priceLabel.text = SaveData.SettingLanguage != 0 ? "$54.99":"¥6800";
+            priceLabel.text = SaveData.SettingLanguage != SaveData.Language.Japanese ? "$54.99":"¥6800";
             billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_bank_10;
         }
         else if(SaveData.instance.data.betBank <= 3300000 * rate) {
-            priceLabel.text = SaveData.SettingLanguage != 0 ? "$74.99":"¥8800";
+            priceLabel.text = SaveData.SettingLanguage != SaveData.Language.Japanese ? "$74.99":"¥8800";
             billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_bank_11;
         }
 
@@ -122,7 +122,7 @@ public class ChargeBankManager : MonoBehaviour {
             int  day;
             day = (int)SaveData.instance.data.bankResetTime / 86400;
             str = day.ToString();
-            str += SaveData.SettingLanguage != 0 ? "day":"日";
+            str += SaveData.SettingLanguage != SaveData.Language.Japanese ? "day":"日";
             timer.text =  str;                                                  
         }
         else{

@@ -40,8 +40,8 @@ public class GeneralController : MonoBehaviour {
                         break;
                     case 2:
                         exitWindow.Set(generalDto.int1 == 1,
-                                       SaveData.SettingLanguage == 0 ? generalDto.string1 : generalDto.string2,
-                                       SaveData.SettingLanguage == 0 ? generalDto.string3 : generalDto.string4);
+                                       SaveData.SettingLanguage == SaveData.Language.Japanese ? generalDto.string1 : generalDto.string2,
+                                       SaveData.SettingLanguage == SaveData.Language.Japanese ? generalDto.string3 : generalDto.string4);
                         break;
                 }
             }
@@ -56,8 +56,8 @@ public class GeneralController : MonoBehaviour {
         // Application.version.
         if (int1 == 1
             && string1.CompareVersion(Application.version) == 1) {
-            textLabel.text = SaveData.SettingLanguage == 0 ? string2 : string3;
-            titleLabel.text = SaveData.SettingLanguage == 0 ? string4 : string5;
+            textLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? string2 : string3;
+            titleLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? string4 : string5;
             // With int4 set to 1 the later button is hidden and the yes button is moved to y =
             // -90.
             if (int4 == 1) {

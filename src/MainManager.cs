@@ -272,7 +272,7 @@ public class MainManager : MonoBehaviour, JALNEDOR.Purchase.IPurchaseListener {
 
 		coinRecoberyWindow.getCoinLabel.text = "c" + string.Format("{0:#,0}", totalbet);
 
-		coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == 0 ? "¥120" : "$0.99";
+		coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? "¥120" : "$0.99";
 
 		coinRecoberyWindow.getSubObject.SetActive(true);
 		coinRecoberyWindow.getSucssesObject.SetActive(false);
@@ -304,67 +304,67 @@ public class MainManager : MonoBehaviour, JALNEDOR.Purchase.IPurchaseListener {
 		// the ¥120 tier. A bet of 50,000 gets the ¥240 tier, because the limit there is 94,398.
 		if( totalbet <= 19999 * k) {
 			// コイン: 価格 120円
-			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == 0 ? "¥120" : "$0.99";
+			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? "¥120" : "$0.99";
 			price = 120;
 			coinRecoberyWindow.billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_recoup_1;
 
 		} else if( totalbet <= 47199 * k) {
 			// コイン: 価格 240円
-			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == 0 ? "¥240" : "$1.99";
+			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? "¥240" : "$1.99";
 			price = 240;
 			coinRecoberyWindow.billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_recoup_2;
 
 		} else if( totalbet <= 70124 * k) {
 			// コイン: 価格 480円
-			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == 0 ? "¥480" : "$3.99";
+			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? "¥480" : "$3.99";
 			price = 480;
 			coinRecoberyWindow.billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_recoup_3;
 
 		} else if( totalbet <= 95999 * k) {
 			// コイン: 価格 720円
-			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == 0 ? "¥720" : "$5.99";
+			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? "¥720" : "$5.99";
 			price = 720;
 			coinRecoberyWindow.billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_recoup_4;
 
 		} else if( totalbet <= 148499 * k) {
 			// コイン: 価格 960円
-			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == 0 ? "¥960" : "$7.99";
+			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? "¥960" : "$7.99";
 			price = 960;
 			coinRecoberyWindow.billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_recoup_5;
 
 		} else if( totalbet <= 236599 * k) {
 			// コイン: 価格 1,600 円
-			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == 0 ? "¥1,600" : "$12.99";
+			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? "¥1,600" : "$12.99";
 			price = 1600;
 			coinRecoberyWindow.billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_recoup_6;
 
 		} else if( totalbet <= 346874 * k) {
 			// コイン: 価格 2,000 円
-			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == 0 ? "¥2,000" : "$16.99";
+			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? "¥2,000" : "$16.99";
 			price = 2000;
 			coinRecoberyWindow.billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_recoup_7;
 
 		} else if( totalbet <= 499999 * k) {
 			// コイン: 価格 3,400 円
-			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == 0 ? "¥3,400" : "$27.99";
+			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? "¥3,400" : "$27.99";
 			price = 3400;
 			coinRecoberyWindow.billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_recoup_8;
 
 		} else if( totalbet <= 824999 * k) {
 			// コイン: 価格 4,700 円
-			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == 0 ? "¥4,700" : "$38.99";
+			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? "¥4,700" : "$38.99";
 			price = 4700;
 			coinRecoberyWindow.billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_recoup_9;
 
 		} else if( totalbet <= 1209999 * k) {
 			// コイン: 価格 6,800 円
-			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == 0 ? "¥6,800" : "$54.99";
+			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? "¥6,800" : "$54.99";
 			price = 6800;
 			coinRecoberyWindow.billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_recoup_10;
 		}
 		else if(totalbet <= 3300000 * k){
 			// コイン: 価格 8,800 円
-			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == 0 ? "¥8,800" : "$74.99";
+			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? "¥8,800" : "$74.99";
 			price = 8800;
 			coinRecoberyWindow.billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_recoup_11;
 		} else {
@@ -373,7 +373,7 @@ public class MainManager : MonoBehaviour, JALNEDOR.Purchase.IPurchaseListener {
 			// bet.
 			this.totalbet = (int)(3300000 * k);
 			// コイン: 価格 8,800 円
-			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == 0 ? "¥8,800" : "$74.99";
+			coinRecoberyWindow.priceLabel.text = SaveData.SettingLanguage == SaveData.Language.Japanese ? "¥8,800" : "$74.99";
 			price = 8800;
 			coinRecoberyWindow.billingController.BillingProductId = Cross.Android.BillingProductId.casino_slot_recoup_11;
 		}

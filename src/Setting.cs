@@ -92,7 +92,7 @@ public class Setting :MonoBehaviour
         // Values other than 0 or 1 leave the sprite name empty.
         switch( SaveData.SettingLanguage )
         {
-            case 0:
+            case SaveData.Language.Japanese:
                 spriteName = "setting_icon_jp";
                 break;
             case 1:
@@ -137,9 +137,9 @@ public class Setting :MonoBehaviour
         SaveData.SettingLanguage++;
         if (SaveData.SettingLanguage >= (int)2)
         {
-            SaveData.SettingLanguage = 0;
+            SaveData.SettingLanguage = SaveData.Language.Japanese;
         }
-        string language = SaveData.SettingLanguage == 0 ? "Japanese" : "English";
+        string language = SaveData.SettingLanguage == SaveData.Language.Japanese ? LocalizeEnum.Japanese : LocalizeEnum.English;
         LocalizationCustom.SetLanguage(language, LocalizationCustom.LocalizeType.Normal);
         // Both trees are told so that labels in this scene and under MainManager are refreshed.
         localize.BroadcastMessage("OnLocalize", SendMessageOptions.DontRequireReceiver);

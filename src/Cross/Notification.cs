@@ -171,7 +171,7 @@ namespace Cross {
 
                 // The list is chosen by the current language, so switching language between
                 // scheduling and cancelling targets a different set of ids.
-                if (SaveData.SettingLanguage == 0) {
+                if (SaveData.SettingLanguage == SaveData.Language.Japanese) {
                     parameterList = Instance.jpParameter;
                 } else {
                     parameterList = Instance.usParameter;
@@ -206,7 +206,7 @@ namespace Cross {
                 CancelNotificationAll();
                 List<Parameter> parameterList = null;
 
-                if (SaveData.SettingLanguage == 0) {
+                if (SaveData.SettingLanguage == SaveData.Language.Japanese) {
                     parameterList = Instance.jpParameter;
                 } else {
                     parameterList = Instance.usParameter;
