@@ -118,12 +118,7 @@ public class ChargeBankManager : MonoBehaviour {
     public void Update(){
         // Above one day, only whole days are shown. For example, 200000 s displays "2day" or "2日".
         if (SaveData.instance.data.bankResetTime > 86400){
-            string str;
-            int  day;
-            day = (int)SaveData.instance.data.bankResetTime / 86400;
-            str = day.ToString();
-            str += SaveData.SettingLanguage != SaveData.Language.Japanese ? "day":"日";
-            timer.text =  str;                                                  
+            timer.text = (int)SaveData.instance.data.bankResetTime / 86400 + (SaveData.SettingLanguage != SaveData.Language.Japanese ? "day":"日");
         }
         else{
             // At one day or less the time shows as hh:mm:ss. For example, 3725 s displays

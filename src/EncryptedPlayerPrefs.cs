@@ -12,22 +12,19 @@ public static class EncryptedPlayerPrefs
 
     public static void SaveInt(string key, int value)
     {
-        string temp = value.ToString();
-        SaveString(key, temp);
+        SaveString(key, value.ToString());
     }
 
     public static void SaveFloat(string key, float value)
     {
         // Uses the current culture, so a value saved as "1,5" may not parse back under another
         // culture and the load falls back to the default.
-        string temp = value.ToString();
-        SaveString(key, temp);
+        SaveString(key, value.ToString());
     }
 
     public static void SaveBool(string key, bool value)
     {
-        string temp = value.ToString();
-        SaveString(key, temp);
+        SaveString(key, value.ToString());
     }
 
     public static void SaveString(string key, string value)
@@ -40,9 +37,7 @@ public static class EncryptedPlayerPrefs
 
     public static int LoadInt(string key, int defult)
     {
-        string tempDefult = defult.ToString();
-
-        string temp = LoadString(key, tempDefult);
+        string temp = LoadString(key, defult.ToString());
 
         int result;
 
@@ -58,9 +53,7 @@ public static class EncryptedPlayerPrefs
 
     public static float LoadFloat(string key, float defult)
     {
-        string tempDefult = defult.ToString();
-
-        string temp = LoadString(key, tempDefult);
+        string temp = LoadString(key, defult.ToString());
 
         float result;
 
@@ -74,9 +67,7 @@ public static class EncryptedPlayerPrefs
 
     public static bool LoadBool(string key, bool defult)
     {
-        string tempDefult = defult.ToString();
-
-        string temp = LoadString(key, tempDefult);
+        string temp = LoadString(key, defult.ToString());
 
         bool result;
 
@@ -90,10 +81,7 @@ public static class EncryptedPlayerPrefs
 
     public static string LoadString(string key, string defult)
     {
-        string data = PlayerPrefs.GetString(key, defult);
-
-
-        return data;
+        return PlayerPrefs.GetString(key, defult);
     }
 
 

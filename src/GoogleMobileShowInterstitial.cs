@@ -35,11 +35,8 @@ public class GoogleMobileShowInterstitial :MonoBehaviour {
 	// インステーシャル広告を生成
 	private void RequestInterstitial()
 	{
-		string adUnitId;
-		adUnitId = interStitialId;
-
 		// 広告ユニットIDを渡して、インステーシャルを生成。
-		interstitial = new InterstitialAd(adUnitId);
+		interstitial = new InterstitialAd(interStitialId);
 
 		// 広告の状態をハンドリングするイベントをセット
 		interstitial.OnAdLoaded += HandleInterstitialLoaded;

@@ -267,7 +267,6 @@ public class MainManager : MonoBehaviour, JALNEDOR.Purchase.IPurchaseListener {
 		// shadows it for the rest of this method.
 		this.totalbet = totalbet;
 
-		slot_id = slot_id;
 		coinRecoberyWindow.sprite.spriteName = "lobby_icon_" + ConstantData.ReleaseNo[slot_id];
 
 		coinRecoberyWindow.getCoinLabel.text = "c" + string.Format("{0:#,0}", totalbet);
@@ -613,9 +612,7 @@ public class MainManager : MonoBehaviour, JALNEDOR.Purchase.IPurchaseListener {
 		// 成功時のみのSEを再生
 		instance.PlaySound(SoundType.SE_time);
 
-		bool billing = false;
-
-		SaveData.billingflag = billing;
+		SaveData.billingflag = false;
 
         // Analytics calls are wrapped so that a failure in any SDK cannot break the purchase flow
         // after the coins are granted. Exceptions are discarded.

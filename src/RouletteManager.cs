@@ -466,7 +466,7 @@ public class RouletteManager : MonoBehaviour
 			{
 				if (categoryList[i] == null) { continue; }
 
-				item = Instantiate(targetBase) as RouletteTarget;
+				item = Instantiate(targetBase);
 				item.transform.parent = targetBase.transform.parent;
 				item.transform.localPosition = targetBase.transform.localPosition;
 				item.transform.localScale = targetBase.transform.localScale;

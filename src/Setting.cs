@@ -135,7 +135,7 @@ public class Setting :MonoBehaviour
     {
         // Cycles between the two languages: 0 goes to 1, 1 wraps back to 0.
         SaveData.SettingLanguage++;
-        if (SaveData.SettingLanguage >= (int)2)
+        if (SaveData.SettingLanguage >= 2)
         {
             SaveData.SettingLanguage = SaveData.Language.Japanese;
         }

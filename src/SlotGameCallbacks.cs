@@ -774,7 +774,7 @@ public class SlotGameCallbacks : MonoBehaviour
     private double Round(double value, int decimals, MidpointRounding mode)
     {
 
-        var mult = System.Math.Pow(10.0, (double)decimals);
+        var mult = System.Math.Pow(10.0, decimals);
         return System.Math.Round(value * mult, mode) / mult;
     } 
 }

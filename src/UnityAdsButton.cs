@@ -96,7 +96,7 @@ public class UnityAdsButton : MonoBehaviour
             getItemObject.SetActive(true);
             // The log records the balance before, the amount granted, the new balance and which
             // path was taken.
-            new JALNEDOR.Json.JsonController<SlotJson.LoginJson>(URL.InsertLogAction, (System.Action<SlotJson.LoginJson>)null, (System.Action)null, "generate_id", MainManager.User.GenerateId, "category_id", "0",
+            new JALNEDOR.Json.JsonController<SlotJson.LoginJson>(URL.InsertLogAction, null, null, "generate_id", MainManager.User.GenerateId, "category_id", "0",
             "state01", pre, "state02", GetCoinNum(), "state03", SaveData.instance.data.credit, "state04", type, "state05", 0,
             "string01", string.Empty, "string02", string.Empty, "string03", string.Empty, "string04", string.Empty, "string05", string.Empty);
         }
