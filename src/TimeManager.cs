@@ -26,9 +26,9 @@ public class TimeManager :MonoBehaviour
         // A default DateTime means no logout was ever saved, so no offline time is taken off.
         if (SaveData.logOutTime != new DateTime().Ticks)
         {
-            // Ticks are 100 ns, so dividing by 10,000,000 gives whole seconds; for example,
+            // Ticks are 100 ns, so dividing by TicksPerSecond gives whole seconds; for example,
             // 36,000,000,000 ticks gives 3600 seconds.
-            minusTime = (loginTime - SaveData.logOutTime) / 10000000;
+            minusTime = (loginTime - SaveData.logOutTime) / TimeSpan.TicksPerSecond;
         }
         Debug.Log(minusTime.ToString());
         
@@ -53,7 +53,7 @@ public class TimeManager :MonoBehaviour
     {
         if (logouttime.CompareTo(new DateTime()) != 0)
         {
-            long minusTime = (DateTime.Now.Ticks - logouttime.Ticks) / 10000000;
+            long minusTime = (DateTime.Now.Ticks - logouttime.Ticks) / TimeSpan.TicksPerSecond;
             CalculationTimer(minusTime);
         }
     }
