@@ -127,7 +127,7 @@ public class SpinButton : MonoBehaviour
                         // used up.
                         for (int i = 0; i < messagewindowList.Length; i++)
                         {
-                            if (failflg = messagewindowList[i].openFlag)
+                            if (messagewindowList[i].openFlag)
                             {
                                 failflg = true;
                                 break;
@@ -179,7 +179,7 @@ public class SpinButton : MonoBehaviour
 
                         for (int i = 0; i < messagewindowList.Length; i++)
                         {
-                            if (failflg = messagewindowList[i].openFlag)
+                            if (messagewindowList[i].openFlag)
                             {
                                 failflg = true;
                                 break;
