@@ -336,33 +336,33 @@ public class BonusCardGame : BonusGameBase
 
     private bool CheckNext()
     {
-        bool flag = false;
+        bool next = false;
 
         switch (hierarchy)
         {
             case 0:
-                flag = UnityEngine.Random.Range(0, 100) < hierarchyNext1Probability[cardCount];
+                next = UnityEngine.Random.Range(0, 100) < hierarchyNext1Probability[cardCount];
 
                 break;
             case 1:
-                flag = UnityEngine.Random.Range(0, 100) < hierarchyNext2Probability[cardCount];
+                next = UnityEngine.Random.Range(0, 100) < hierarchyNext2Probability[cardCount];
 
                 break;
             case 2:
-                flag = UnityEngine.Random.Range(0, 100) < hierarchyNext3Probability[cardCount];
+                next = UnityEngine.Random.Range(0, 100) < hierarchyNext3Probability[cardCount];
 
                 break;
             case 3:
-                flag = UnityEngine.Random.Range(0, 100) < hierarchyNext4Probability[cardCount];
+                next = UnityEngine.Random.Range(0, 100) < hierarchyNext4Probability[cardCount];
 
                 break;
             case 4:
-                flag = UnityEngine.Random.Range(0, 100) < hierarchyNext5Probability[cardCount];
+                next = UnityEngine.Random.Range(0, 100) < hierarchyNext5Probability[cardCount];
 
                 break;
         }
 
-        return flag;
+        return next;
     }
 
     private bool CheckEnd()

@@ -10,7 +10,7 @@ public class FrequencyWrapper {
 		freq = new List<int>();
 		freq.Capacity = numberOfReels;
 		// Every reel starts at 1, e.g. 5 reels give [1, 1, 1, 1, 1].
-		for(int a = 0; a < numberOfReels; a++){
+		for(int i = 0; i < numberOfReels; i++){
 			freq.Add(1);
 		}
 	}

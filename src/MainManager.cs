@@ -103,13 +103,13 @@ public class MainManager : MonoBehaviour, JALNEDOR.Purchase.IPurchaseListener {
 		}
 		User = new JALNEDOR.User ();
 
-		var refe = new JALNEDOR.Referrer ();
+		var referrer = new JALNEDOR.Referrer ();
 		// Registration runs if either the generated id or the saved public id is missing.
 		// Registration is asynchronous, so Init and the analytics setup run only inside the
 		// callback, once json.user.generateId exists.
 		if (string.IsNullOrEmpty (User.GenerateId) || string.IsNullOrEmpty (SaveData.RegisterId)) {
 			User.Register (json => {
-				refe.SendReferrerTypeUser (json.user.generateId);
+				referrer.SendReferrerTypeUser (json.user.generateId);
 				SaveData.RegisterId = json.user.publicId;
 				JALNEDOR.Firebase.Analytics.Initialize (json.user.generateId);
 				// Init passes User.GenerateId to PurchaseManager.Initialize, so it must run after
@@ -117,7 +117,7 @@ public class MainManager : MonoBehaviour, JALNEDOR.Purchase.IPurchaseListener {
 				Init ();
 			}, null);
 		} else {
-			refe.SendReferrerTypeUser (User.GenerateId);
+			referrer.SendReferrerTypeUser (User.GenerateId);
 			Init ();
 			JALNEDOR.Firebase.Analytics.Initialize(User.GenerateId);
 		}
@@ -674,11 +674,11 @@ public class MainManager : MonoBehaviour, JALNEDOR.Purchase.IPurchaseListener {
 		// After payout the bank restarts at 7,000 * k. For example, it is 14,000 at level 40–59.
 		SaveData.instance.data.betBank = (int)(7000 * k);
 		SaveData.instance.Save();
-		GameObject b = GameObject.Find("Charge Window");
-		if(b != null){
-			MessageWindow mw = b.GetComponent<MessageWindow>();
-			if(mw != null){
-				mw.Close();
+		GameObject chargeWindow = GameObject.Find("Charge Window");
+		if(chargeWindow != null){
+			MessageWindow window = chargeWindow.GetComponent<MessageWindow>();
+			if(window != null){
+				window.Close();
 			}
 		}
 	}
@@ -956,13 +956,13 @@ public class MainManager : MonoBehaviour, JALNEDOR.Purchase.IPurchaseListener {
 				InitPurchase (Purchase);
 			}
 		} else {
-			for (int num = 0, count = productJson.productList.Length; num < count; num++) {
-				if (productJson.productList [num] == null)
+			for (int i = 0, count = productJson.productList.Length; i < count; i++) {
+				if (productJson.productList [i] == null)
 					continue;
-				if (productJson.productList [num].productId == productId) {
+				if (productJson.productList [i].productId == productId) {
 					// index is one-based so that a value of 0 or less means the product was not
 					// found. Unknown ids start no purchase.
-					index = num + 1;
+					index = i + 1;
 					break;
 				}
 			}

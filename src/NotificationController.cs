@@ -52,28 +52,28 @@ public class NotificationController : MonoBehaviour
         {
             // collectTime is in seconds; times 1000 gives milliseconds. It is only scheduled when
             // collectTime is positive.
-            long unixTime = (long)(SaveData.instance.data.collectTime * 1000);
-            Notification.SetNotificationSchedule(p.id, p.ticker, p.title, p.text, unixTime);
+            long delay = (long)(SaveData.instance.data.collectTime * 1000);
+            Notification.SetNotificationSchedule(p.id, p.ticker, p.title, p.text, delay);
         }
 
         // 貯金箱通知セット
-        Notification.Parameter odds_bank = Parameters[2];
+        Notification.Parameter bank = Parameters[2];
         if(SaveData.SettingLanguage != SaveData.Language.Japanese)
         {
             // 日本語以外なら
             if(Parameters.Length > 3)
             {
-                odds_bank = Parameters[3];
+                bank = Parameters[3];
             }
         }
         if(SaveData.SettingNotification == true
             && SaveData.instance.data.bankResetTime > 86400
-            && odds_bank != null)
+            && bank != null)
         {
             // Fires one day (86400 s) before the bank reset. The > 86400 check keeps the result
             // positive; for example, 90000 gives 3,600,000 ms.
-            long unixTime = (long)((SaveData.instance.data.bankResetTime - 86400) * 1000);
-            Notification.SetNotificationSchedule(odds_bank.id, odds_bank.ticker, odds_bank.title, odds_bank.text, unixTime);
+            long delay = (long)((SaveData.instance.data.bankResetTime - 86400) * 1000);
+            Notification.SetNotificationSchedule(bank.id, bank.ticker, bank.title, bank.text, delay);
         }
 
         // スピンコール
@@ -90,8 +90,8 @@ public class NotificationController : MonoBehaviour
         {
             // Spin reminders use fixed offsets of 1, 1.5, 2 and 3 days: 86,400,000, 129,600,000,
             // 172,800,000 and 259,200,000 ms. All fit in int.
-            long unixTime = 86400 * 1000;
-            Notification.SetNotificationSchedule(spin1.id, spin1.ticker, spin1.title, spin1.text, unixTime);
+            long delay = 86400 * 1000;
+            Notification.SetNotificationSchedule(spin1.id, spin1.ticker, spin1.title, spin1.text, delay);
         }
         // スピンコール2
         Notification.Parameter spin2 = Parameters[6];
@@ -106,8 +106,8 @@ public class NotificationController : MonoBehaviour
             && spin2 != null)
         {
             // The float product 129,600,000 is exactly representable, so the cast loses nothing.
-            long unixTime = (long)(86400 * 1000 * 1.5f);
-            Notification.SetNotificationSchedule(spin2.id, spin2.ticker, spin2.title, spin2.text, unixTime);
+            long delay = (long)(86400 * 1000 * 1.5f);
+            Notification.SetNotificationSchedule(spin2.id, spin2.ticker, spin2.title, spin2.text, delay);
         }
         // スピンコール3
         Notification.Parameter spin3 = Parameters[8];
@@ -121,8 +121,8 @@ public class NotificationController : MonoBehaviour
         if(SaveData.SettingNotification == true
             && spin3 != null)
         {
-            long unixTime = 86400 * 1000 * 2;
-            Notification.SetNotificationSchedule(spin3.id, spin3.ticker, spin3.title, spin3.text, unixTime);
+            long delay = 86400 * 1000 * 2;
+            Notification.SetNotificationSchedule(spin3.id, spin3.ticker, spin3.title, spin3.text, delay);
         }
         // スピンコール4
         Notification.Parameter spin4 = Parameters[10];
@@ -136,8 +136,8 @@ public class NotificationController : MonoBehaviour
         if(SaveData.SettingNotification == true
             && spin4 != null)
         {
-            long unixTime = 86400L * 1000 * 3;
-            Notification.SetNotificationSchedule(spin4.id, spin4.ticker, spin4.title, spin4.text, unixTime);
+            long delay = 86400L * 1000 * 3;
+            Notification.SetNotificationSchedule(spin4.id, spin4.ticker, spin4.title, spin4.text, delay);
         }
     }
 

@@ -164,14 +164,14 @@ public class RouletteManager : MonoBehaviour
 		roulette_list.Clear();
 		for (int i = 0; i < 18 * 4; i++) 
 		{
-			RouletteList raderInfo = new RouletteList();
+			RouletteList rouletteInfo = new RouletteList();
 
-			raderInfo.id = i % 18 + 1;
-			raderInfo.r_id = i / 18 + 1;
-			raderInfo.weight = 1;
-			raderInfo.e_vol = 1000 * (i % 18 + 1);
+			rouletteInfo.id = i % 18 + 1;
+			rouletteInfo.r_id = i / 18 + 1;
+			rouletteInfo.weight = 1;
+			rouletteInfo.e_vol = 1000 * (i % 18 + 1);
 
-			roulette_list.Add (raderInfo);
+			roulette_list.Add (rouletteInfo);
 		}
 	}
 
@@ -656,7 +656,7 @@ public class RouletteManager : MonoBehaviour
 			board.transform.eulerAngles = Vector3.zero;
 			lastObj.SetActive(false);
 
-			int num = 0;
+			int rouletteNum = 0;
 
 			// The bonus count picks which wheel id to build: 1 gives wheel 4 and 4 gives wheel 1;
 			// any other count gives 0.
@@ -664,16 +664,16 @@ public class RouletteManager : MonoBehaviour
 			{
 			case 1:
 				lastObj.SetActive(true);
-				num = 4;
+				rouletteNum = 4;
 				break;
 			case 2:
-				num = 3;
+				rouletteNum = 3;
 				break;
 			case 3:
-				num = 2;
+				rouletteNum = 2;
 				break;
 			case 4:
-				num = 1;
+				rouletteNum = 1;
 				break;
 			}
 
@@ -681,7 +681,7 @@ public class RouletteManager : MonoBehaviour
 			{
 			}
 
-			CreateTarget (num);
+			CreateTarget (rouletteNum);
 		}
 		else
 		{

@@ -29,8 +29,8 @@ public class Setting :MonoBehaviour
 
     #endregion
 
-    GameObject localize;
-    GameObject localize2;
+    GameObject sceneParent;
+    GameObject mainManagerObject;
 
     private void Start ()
     {
@@ -43,8 +43,8 @@ public class Setting :MonoBehaviour
 
         // Holds the root objects that receive OnLocalize when the language changes; the lookup
         // uses the scene name at Start.
-        localize = GameObject.Find(Application.loadedLevelName + " Parent");
-        localize2 = GameObject.Find("MainManager");
+        sceneParent = GameObject.Find(Application.loadedLevelName + " Parent");
+        mainManagerObject = GameObject.Find("MainManager");
     }
     
     /// <summary>	BGM設定処理	</summary>
@@ -142,8 +142,8 @@ public class Setting :MonoBehaviour
         string language = SaveData.SettingLanguage == SaveData.Language.Japanese ? LocalizeEnum.Japanese : LocalizeEnum.English;
         LocalizationCustom.SetLanguage(language, LocalizationCustom.LocalizeType.Normal);
         // Both trees are told so that labels in this scene and under MainManager are refreshed.
-        localize.BroadcastMessage("OnLocalize", SendMessageOptions.DontRequireReceiver);
-        localize2.BroadcastMessage("OnLocalize", SendMessageOptions.DontRequireReceiver);
+        sceneParent.BroadcastMessage("OnLocalize", SendMessageOptions.DontRequireReceiver);
+        mainManagerObject.BroadcastMessage("OnLocalize", SendMessageOptions.DontRequireReceiver);
         InitLanguageButton();
     }
 }

@@ -41,26 +41,26 @@ public class ShopManager : MonoBehaviour {
 
     public void Open() {
         for(int i = 0; i < itemList.Count; i++) {
-            int num = 0;
+            int coin = 0;
             // The list index picks the base amount, largest first. Any index past 5 gets 0.
             switch(i) {
                 case 0:
-                    num = 1100000;
+                    coin = 1100000;
                     break;
                 case 1:
-                    num = 400000;
+                    coin = 400000;
                     break;
                 case 2:
-                    num = 155000;
+                    coin = 155000;
                     break;
                 case 3:
-                    num = 64000;
+                    coin = 64000;
                     break;
                 case 4:
-                    num = 29500;
+                    coin = 29500;
                     break;
                 case 5:
-                    num = 7000;
+                    coin = 7000;
                     break;
             }
 
@@ -68,28 +68,28 @@ public class ShopManager : MonoBehaviour {
             // * 4.5) = 31,500. Below level 20 the base amount stays as it is.
             int level = Leveling.instance.GetLevel();
             if(level >= 20 && level < 40) {
-                num = (int)(num * 1.5f);
+                coin = (int)(coin * 1.5f);
             }
             else if(level >= 40 && level < 60) {
-                num *= 2;
+                coin *= 2;
             }
             else if(level >= 60 && level < 80) {
-                num *= 3;
+                coin *= 3;
             }
             else if(level >= 80 && level < 100) {
-                num = (int)(num * 4.5f);
+                coin = (int)(coin * 4.5f);
             }
             else if(level >= 100 && level < 120) {
-                num *= 7;
+                coin *= 7;
             }
             else if(level >= 120 && level < 150) {
-                num *= 10;
+                coin *= 10;
             }
             else if(level >= 150) {
-                num *= 12;
+                coin *= 12;
             }
 
-            itemList[i].coinLabel.text = string.Format("{0:#,0}", num);
+            itemList[i].coinLabel.text = string.Format("{0:#,0}", coin);
         }
 
         window.Open();

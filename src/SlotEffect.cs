@@ -182,13 +182,13 @@ public class SlotEffect : MonoBehaviour
 	/// <summary>
 	/// Starts the bonus game.
 	/// </summary>
-	public void StartBonusGame(int win)
+	public void StartBonusGame(int bet)
 	{
 		// Setting the first-time flag is what makes Update call the bonus controller once.
 		bonusGameFirstFlag = true;
 		bonusGameFlag = true;
-		// The int passed in is kept as bet and later handed to bonusController.StartBonusGame.
-		bet = win;
+		// The bet is kept and later handed to bonusController.StartBonusGame.
+		this.bet = bet;
 		effectPlayFlag = true;
 	}
 

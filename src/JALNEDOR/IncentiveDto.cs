@@ -39,7 +39,7 @@ namespace JALNEDOR
 
             string[] languageSplit = language.ToLower().Replace(" ", string.Empty).Replace("　", string.Empty).Split(',');
             string systemLanguage = Application.systemLanguage.ToString().ToLower().Replace(" ", string.Empty).Replace("　", string.Empty);
-            int njaCount = 0;
+            int includeCount = 0;
             for (int i = 0, m = languageSplit.Length; i < m; i++)
             {
                 string _language = languageSplit[i];
@@ -47,19 +47,19 @@ namespace JALNEDOR
                 {
                     continue;
                 }
-                bool except = _language[0] != '!';
-                if (except)
+                bool include = _language[0] != '!';
+                if (include)
                 {
-                    njaCount++;
+                    includeCount++;
                 }
                 if (_language.Contains(systemLanguage))
                 {
-                    return except;
+                    return include;
                 }
             }
 
             // With no match, the result is true only when every non-empty entry starts with "!".
-            return njaCount == 0;
+            return includeCount == 0;
         }
     }
 }
