@@ -1,4 +1,4 @@
-// Issue 9: the card, pyramid and pick bonus rounds, the roulette, and the lobby's way into a slot.
+// The card, pyramid and pick bonus rounds, the roulette, and the lobby's way into a slot.
 using System;
 using System.Collections.Generic;
 using System.IO;

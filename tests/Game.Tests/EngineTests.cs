@@ -1,4 +1,4 @@
-// Issue 3: start-up and scene changes, save data, offline timers, player id, local notifications,
+// Start-up and scene changes, save data, offline timers, player id, local notifications,
 // runtime permissions, visual components, rate and quit: the game's code on the engine stand-in.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-// Issue 14: the Lobby's missing parts (login bonus, the day's counts, sales, machine locks), played
-// from the Title's login on a new device and its second login of the day.
+// The Lobby's login bonus, the day's counts, sales and machine locks, played from the Title's login
+// on a new device and its second login of the day.
 using Cross.Android;
 using JALNEDOR.Purchase;
 using UnityEngine;

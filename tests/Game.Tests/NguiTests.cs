@@ -1,4 +1,4 @@
-// Issue 4: message windows (iTween), help and paylines, localized labels, settings, exit window.
+// Message windows (iTween), help and paylines, localized labels, settings, exit window.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 15 (items 8-13): the slot's music, stored free spins and effect flag, the level-up video's
+// The slot's music, stored free spins and effect flag, the level-up video's
 // coins, the roulette's wheels, draw and payout, and a card round that always ends.
 using System;
 using System.Collections.Generic;

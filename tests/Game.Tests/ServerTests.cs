@@ -1,4 +1,4 @@
-// Issue 6: the game's network classes against the server stand-in (registration, title login and
+// The game's network classes against the server stand-in (registration, title login and
 // recovery, reports, requests, promotion, update prompt, referrer).
 using System.Net;
 using System.Net.Sockets;

@@ -1,5 +1,5 @@
-// Issue 15, items 1-7: plain slips in the first commit's code (auto-spin, card modes, the limited
-// sale's id, leaving a slot, the pyramid's amounts). Scenes come from the Player's builders.
+// Auto-spin counts, card modes, the limited sale's id, leaving a slot and the pyramid's amounts.
+// Scenes come from the Player's builders.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 5: the slot engine stand-in played through the game: spins, auto-spin, free and bonus
+// The slot engine stand-in played through the game: spins, auto-spin, free and bonus
 // spins with their effects, level-ups and leaving a slot. Scenes come from the Player's builders;
 // reel outcomes are forced through the symbols' FrequencyWrapper weights.
 using System;
