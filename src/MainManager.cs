@@ -1019,8 +1019,8 @@ public class MainManager : MonoBehaviour, JALNEDOR.Purchase.IPurchaseListener {
 	/// <summary>
 	/// 処理は不明
 	/// </summary>
-	/// <param name="error">Purchase event arguments.</param>
-	public void OnProcessPurchase (UnityEngine.Purchasing.PurchaseEventArgs error)
+	/// <param name="purchaseEventArgs">Purchase event arguments.</param>
+	public void OnProcessPurchase (UnityEngine.Purchasing.PurchaseEventArgs purchaseEventArgs)
 	{
 	}
 

@@ -35,7 +35,7 @@ public class NotificationController : MonoBehaviour
             return;
         }
         // フリーコイン通知セット
-        Notification.Parameter p = Parameters[0];
+        Notification.Parameter freeCoin = Parameters[0];
         // Non-Japanese settings take the odd entry. If that entry is absent, the Japanese one
         // stays.
         if(SaveData.SettingLanguage != SaveData.Language.Japanese)
@@ -43,17 +43,17 @@ public class NotificationController : MonoBehaviour
             // 日本語以外なら
             if(Parameters.Length > 1)
             {
-                p = Parameters[1];
+                freeCoin = Parameters[1];
             }
         }
         if(SaveData.SettingNotification == true
             && SaveData.instance.data.collectTime > 0
-            && p != null)
+            && freeCoin != null)
         {
             // collectTime is in seconds; times 1000 gives milliseconds. It is only scheduled when
             // collectTime is positive.
             long delay = (long)(SaveData.instance.data.collectTime * 1000);
-            Notification.SetNotificationSchedule(p.id, p.ticker, p.title, p.text, delay);
+            Notification.SetNotificationSchedule(freeCoin.id, freeCoin.ticker, freeCoin.title, freeCoin.text, delay);
         }
 
         // 貯金箱通知セット
