@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// This class holds encrypted save data. Values in Data are cached in memory and saved only through
+/// This class holds the save data. Values in Data are cached in memory and saved only through
 /// Save, while the static properties read and write storage on every access.
 /// </summary>
 public class SaveData : MonoBehaviour

@@ -42,17 +42,17 @@ namespace JALNEDOR
             int includeCount = 0;
             for (int i = 0, m = languageSplit.Length; i < m; i++)
             {
-                string _language = languageSplit[i];
-                if (string.IsNullOrEmpty(_language))
+                string entry = languageSplit[i];
+                if (string.IsNullOrEmpty(entry))
                 {
                     continue;
                 }
-                bool include = _language[0] != '!';
+                bool include = entry[0] != '!';
                 if (include)
                 {
                     includeCount++;
                 }
-                if (_language.Contains(systemLanguage))
+                if (entry.Contains(systemLanguage))
                 {
                     return include;
                 }
